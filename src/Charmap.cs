@@ -31,6 +31,14 @@ namespace jp
               b[0] = (byte)(((f >> 6) & 0x1f) | 0xc0);
               b[1] = (byte)((f & 0x3f) | 0x80);
           }
+          else if (f > 0xffff)
+          {
+              b = new byte[4];
+              b[0] = (byte)(((f >> 18) & 0x07) | 0xf0);
+              b[1] = (byte)(((f >> 12) & 0x3f) | 0x80);
+              b[2] = (byte)(((f >> 6) & 0x3f) | 0x80);
+              b[3] = (byte)((f & 0x3f) | 0x80);
+          }
           else
           {
               b = new byte[3];

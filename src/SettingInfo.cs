@@ -172,6 +172,67 @@ namespace jp
 
         }
 
+        public static void LoadSette()
+        {
+            if (!File.Exists(PROGRAM_FOLDER + YY + fileName))
+            {
+                return;
+            }
+            Setting setting;
+            XmlSerializer serializer = new XmlSerializer(typeof(Setting));
+            using (FileStream fs = new FileStream(PROGRAM_FOLDER + YY + fileName, FileMode.Open))
+            {
+                setting = (Setting)serializer.Deserialize(fs);
+            }
+
+            SettingInfo.version = setting.version;
+            SettingInfo.MailAddress = setting.mymail;
+            SettingInfo.MyName = setting.myname;
+            SettingInfo.UserName = setting.username;
+            SettingInfo.Password = getPassword(setting.password, setting.epassword);
+            SettingInfo.SmtpServer = setting.serversmtp;
+            SettingInfo.PopServer = setting.serverpop;
+            SettingInfo.SmtpType = setting.smtptype;
+            SettingInfo.Pop3Type = setting.pop3type;
+            SettingInfo.SmtpPort = setting.smtpport;
+            SettingInfo.Pop3Port = setting.pop3port;
+            SettingInfo.IsNotUseUIDL = setting.notuidl;
+            SettingInfo.mailsosu = setting.mailsosu;
+            SettingInfo.mailssosu = setting.mailssosu;
+            SettingInfo.FontName = setting.fontname;
+            SettingInfo.FontSize = setting.fontsize;
+            SettingInfo.fontstyle = setting.fontstyle;
+            SettingInfo.ReplyTo = setting.replyTo;
+            SettingInfo.SMTPPass = getPassword(setting.smtppass, setting.esmtppass);
+            SettingInfo.TimeZone = setting.timezone;
+            SettingInfo.Interval = setting.interval;
+            SettingInfo.IsReceiveStatus = setting.receivestatus;
+            SettingInfo.IsSplitterHorizontal = setting.splithorizon;
+            SettingInfo.IsNotCheckSSL = setting.nosslcheck;
+            SettingInfo.IsAddX = setting.addx;
+            SettingInfo.IsNotEncPass = setting.noencpass;
+            SettingInfo.ResHeaderType = setting.resheadertype;
+            SettingInfo.IsUseRFC2231 = setting.userfc2231;
+            SettingInfo.IsViewOnlyAbove = setting.viewonlyabove;
+            SettingInfo.IsNoHeader = setting.noheader;
+            SettingInfo.IsNoRetun = setting.noreturn;
+            SettingInfo.DefaultCarset = setting.defaultcharset;
+            SettingInfo.ConfirmSendTo = setting.confirmsendto;
+            SettingInfo.Imap4Liist = setting.imap4list;
+            SettingInfo.SaveSentServer = setting.savesentserver;
+            SettingInfo.Imap4Folder = setting.imap4folder;
+            SettingInfo.Imap4FolderLocal = setting.imap4folder;
+            SettingInfo.Imap4SentFolder = setting.imap4sentfolder;
+            SettingInfo.IconType = setting.icontype;
+            SettingInfo.VisibleSize = setting.visiblesize;
+            SettingInfo.Shome = setting.shome;
+            SettingInfo.PgpKeyName = setting.pgp;
+            SettingInfo.PGPVersion = setting.pgpversion;
+            SettingInfo.IsDecrypeSave = setting.decrypesave;
+            SettingInfo.IsNamePaste = setting.namepaste;
+            SettingInfo.teke = setting.teke;
+        }
+
         internal static string encPassword(string encryptPass)
         {
             //暗号化

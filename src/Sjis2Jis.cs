@@ -223,7 +223,7 @@ namespace jp
             {
                 ms.WriteByte((Byte)0x1b);
                 ms.WriteByte((Byte)0x28);
-                ms.WriteByte((Byte)0x42);
+                ms.WriteByte((Byte)0x49);
 
                 jismode = 3;
             }

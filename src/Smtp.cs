@@ -60,7 +60,7 @@ namespace jp
                 fromName = SettingInfo.MyName;
 
                 int ret = 0;
-                int sosu = SettingInfo.mailssosu;
+                long sosu = SettingInfo.mailssosu;
 
                 timeZone = SettingInfo.TimeZone;
                 if (timeZone == string.Empty)

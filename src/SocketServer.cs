@@ -91,7 +91,7 @@ namespace jp
 			user = SettingInfo.UserName;
 			pass = SettingInfo.Password;
 			result = 0;
-			int rmailsosu = SettingInfo.mailssosu;
+			long rmailsosu = SettingInfo.mailssosu;
 		}
 
 		private void setStatusMessage(object receive, string message)
