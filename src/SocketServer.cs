@@ -357,7 +357,7 @@ namespace jp
 				// ネットワーク ストリームを取得
 				stream = client.GetStream();
 				// 通信開始を示す応答を読み込む
-				inputStr = ReadStream(stream);
+				inputStr = ReadStreams(stream);
 			}
 			catch (Exception error)
 			{
@@ -843,7 +843,6 @@ namespace jp
 			bool err = imap4Login(receive, user, pass, ref result, stream, client, asciiencode, ref inputStr, ref bytes, ref IMAPComCount);
 			if (err)
 			{
-				Imap4LogOut(receive, ref result, stream, client, asciiencode, ref inputStr, ref bytes, ref IMAPComCount, inputStr);
 				return;
 			}
 
@@ -1330,9 +1329,9 @@ namespace jp
 					// 切断（QUIT）メッセージをバイト配列に変換
 					bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN);
 					// 切断（QUIT）メッセージを送信
-					nstream.Write(bytes, 0, bytes.Length);
+					sslStream.Write(bytes, 0, bytes.Length);
 					// 切断（QUIT）メッセージを受信
-					inputStr = ReadStream(nstream);
+					inputStr = ReadStreamsSSL(sslStream, nstream);
 				}
 				// 通信を切断
 				client.Close();
@@ -1506,10 +1505,10 @@ namespace jp
 					// 切断（QUIT）メッセージをバイト配列に変換
 					bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN);
 					// 切断（QUIT）メッセージを送信
-					nstream.Write(bytes, 0, bytes.Length);
+					sslStream.Write(bytes, 0, bytes.Length);
 					// 切断（QUIT）メッセージを受信
 					inputStr = "";
-					inputStr = ReadStream(nstream);
+					inputStr = ReadStreamsSSL(sslStream, nstream);
 				}
 				// 通信を切断
 				client.Close();
@@ -2420,7 +2419,7 @@ namespace jp
 					// 全てのデータを受信
 					do
 					{
-						resSize = stream.Read(resBytes, 0, BUFF_SIZE);
+						resSize = stream.Read(resBytes, 0, resBytes.Length);
 						if (resSize > 0)
 						{
 							memory.Write(resBytes, 0, resSize);
@@ -2461,7 +2460,7 @@ namespace jp
 					// 全てのデータを受信
 					do
 					{
-						resSize = stream.Read(resBytes, 0, BUFF_SIZE);
+						resSize = stream.Read(resBytes, 0, resBytes.Length);
 						if (resSize > 0)
 						{
 							memory.Write(resBytes, 0, resSize);
@@ -2503,7 +2502,7 @@ namespace jp
 					// 全てのデータを受信
 					do
 					{
-						resSize = stream.Read(resBytes, 0, BUFF_SIZE);
+						resSize = stream.Read(resBytes, 0, resBytes.Length);
 						if (resSize > 0)
 						{
 							memory.Write(resBytes, 0, resSize);
