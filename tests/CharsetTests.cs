@@ -1,0 +1,53 @@
+using System;
+using System.Text;
+using Xunit;
+
+namespace jp.Tests
+{
+    public class CharsetTests
+    {
+        const string Common = "Mail 123 あいうえお カタカナ ｶﾀｶﾅ 漢字会議\r\n";
+        const string Jisx0213 = "𠀋𪚲";   // 0x87A0 (plane 1) and 0xFCF4 (plane 2) in Shift_JIS-2004
+
+        [Theory]
+        [InlineData(0, "ISO-2022-JP")]
+        [InlineData(1, "ISO-2022-JP-3")]
+        [InlineData(2, "ISO-2022-JP-2004")]
+        [InlineData(3, "Shift_JIS-2004")]
+        [InlineData(4, "UTF-7")]
+        [InlineData(5, "UTF-8")]
+        public void EncodedTextReadsBack(int mojicode, string charset)
+        {
+            string text = Common + (mojicode >= 1 && mojicode <= 3 ? Jisx0213 : "");
+            byte[] bytes = Unicode2Jis.u2Jis(text, mojicode);
+
+            if (mojicode <= 2)
+            {
+                Assert.Equal(text, Charmap.Sjis2004Byte2String(CodeConv.jis2sjis(bytes)));
+            }
+            else if (mojicode == 3)
+            {
+                Assert.Equal(text, Charmap.Sjis2004Byte2String(bytes));
+            }
+            string word = "=?" + charset + "?B?" + Convert.ToBase64String(Unicode2Jis.u2Jis(text.TrimEnd(), mojicode)) + "?=";
+            Assert.Equal(text.TrimEnd(), mimedec.DecodeBase64Text(Encoding.ASCII.GetBytes(word)));
+        }
+
+        [Fact]
+        public void CharactersTheCharsetLacksBecomeQuestionMarks()
+        {
+            Unicode2Jis.Renew();
+            Assert.Equal("a??b", Charmap.Sjis2004Byte2String(CodeConv.jis2sjis(Unicode2Jis.u2Jis("a" + Jisx0213 + "b", 0))));
+            Assert.Equal("?", Charmap.Sjis2004Byte2String(Unicode2Jis.u2Jis("\U0001F600", 3)));
+        }
+
+        [Fact]
+        public void ShiftJis2004TableHasBothPlanesAndTheKana()
+        {
+            Assert.Equal("　", Charmap.Sjis2004Byte2String(new byte[] { 0x81, 0x40 }));
+            Assert.Equal("ｱ", Charmap.Sjis2004Byte2String(new byte[] { 0xB1 }));
+            Assert.Equal("𠀋", Charmap.Sjis2004Byte2String(new byte[] { 0x87, 0xA0 }));
+            Assert.Equal("𪚲", Charmap.Sjis2004Byte2String(new byte[] { 0xFC, 0xF4 }));
+        }
+    }
+}
