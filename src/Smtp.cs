@@ -127,7 +127,7 @@ namespace jp
                     {
                         //()付きの場合
                         mArray.Add(m.Groups[1].Value.TrimStart(' '));
-                        Match m2 = Regex.Match(tok, @"^.+(\(.*)\)$");
+                        Match m2 = Regex.Match(tok, @"^.+\((.*)\)$");
                         if (m2.Success && m2.Value.Length > 0)
                         {
                             toSimple = toSimple + m.Groups[1].Value + " (=?" + emojicode[mojicode] + "?B?" + Convert.ToBase64String(Unicode2Jis.u2Jis(m2.Groups[1].Value, mojicode)) + "?=), ";
@@ -182,7 +182,7 @@ namespace jp
                     if (m.Success)
                     {
                         mArray.Add(m.Groups[1].Value.TrimStart(' '));
-                        Match m2 = Regex.Match(tok, @"^.+(\(.*)\)$");
+                        Match m2 = Regex.Match(tok, @"^.+\((.*)\)$");
                         if (m2.Success && m2.Value.Length > 0)
                         {
                             ccSimple = ccSimple + m.Groups[1].Value + " (=?" + emojicode[mojicode] + "?B?" + Convert.ToBase64String(Unicode2Jis.u2Jis(m2.Groups[1].Value, mojicode)) + "?=), ";
@@ -242,7 +242,7 @@ namespace jp
                     if (m.Success)
                     {
                         mArray.Add(m.Groups[1].Value.TrimStart(' '));
-                        Match m2 = Regex.Match(tok, @"^.+(\(.*)\)$");
+                        Match m2 = Regex.Match(tok, @"^.+\((.*)\)$");
                         if (m2.Success && m2.Value.Length > 0)
                         {
                             bccSimple = bccSimple + m.Groups[1].Value + " (=?" + emojicode[mojicode] + "?B?" + Convert.ToBase64String(Unicode2Jis.u2Jis(m2.Groups[1].Value, mojicode)) + "?=), ";
@@ -562,9 +562,10 @@ namespace jp
                 getSize = ssl.Read(bytes, 0, bytes.Length);
                 str = enc.GetString(bytes, 0, getSize);
 
+                SettingInfo.mailssosu++;
                 //ローカルへ保存
                 using (FileStream fs = new FileStream
-                    (PROGRAM_FOLDER + YY + MESSAGE_FOLDER + YY + SENT_FOLDER + YY + MAIL_PREFFIX + SettingInfo.mailsosu + MAIL_SUFFIX
+                    (PROGRAM_FOLDER + YY + MESSAGE_FOLDER + YY + SENT_FOLDER + YY + MAIL_PREFFIX + SettingInfo.mailssosu + MAIL_SUFFIX
                     , FileMode.Create, FileAccess.Write))
                 {
                     fs.Write(SendMessage, 0, SendMessage.Length);
@@ -597,7 +598,6 @@ namespace jp
                     sw.Write(sb.ToString());
                 }
 
-                SettingInfo.mailssosu++;
                 SettingInfo.SaveSette();
                 
                 cl.Close();

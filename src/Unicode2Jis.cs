@@ -107,7 +107,16 @@ namespace jp
       {
         return ms.ToArray();
       }
-      return Sjis2Jis.sjis2Jis(ms.ToArray(), mojicode == 0 ? 0 : 1);
+      byte[] jis = Sjis2Jis.sjis2Jis(ms.ToArray(), mojicode == 0 ? 0 : 1);
+      for (int i = 3; mojicode == 2 && i < jis.Length; i++)
+      {
+        // ISO-2022-JP-2004 designates plane 1 as JIS X 0213:2004, ESC $ ( Q instead of ESC $ ( O.
+        if (jis[i - 3] == 0x1B && jis[i - 2] == 0x24 && jis[i - 1] == 0x28 && jis[i] == 0x4F)
+        {
+          jis[i] = 0x51;
+        }
+      }
+      return jis;
     }
 
     private static bool IsJisX0208(int code)
