@@ -892,6 +892,7 @@ namespace jp
 						{
 							//メール本文を挿入
 							WriteStream(stream, body);
+							WriteStream(stream, YR_YN);
 							inputStr = ReadStreams(stream);
 						}
 					}
@@ -1313,6 +1314,7 @@ namespace jp
 						{
 							//メール本文を挿入
 							sslStream.Write(body);
+							sslStream.Write(asciiencode.GetBytes(YR_YN));
 							inputStr = ReadStreamsSSL(sslStream, nstream);
 						}
 					}
