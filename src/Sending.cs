@@ -34,7 +34,15 @@ namespace jp
         public void setResid(string resid) { this.resid = resid; }
         public void setMojicode(short mojicode) { this.mojicode = mojicode; }
         public void setPgptype(int pgptype) { this.pgptype = pgptype; }
-        public void setBody(byte[] body) { this.body = body; }
+        /// <summary>
+        /// Takes the body with CRLF line ends, as SMTP needs; GnuPG's armored output on Unix has
+        /// bare LF.
+        /// </summary>
+        public void setBody(byte[] body)
+        {
+            System.Text.Encoding latin = System.Text.Encoding.GetEncoding("ISO-8859-1");
+            this.body = latin.GetBytes(latin.GetString(body).Replace("\r\n", "\n").Replace("\n", "\r\n"));
+        }
         public void setBoundary(string boundary) { this.boundary = boundary; }
 
         private void Sending_Shown(object sender, EventArgs e)

@@ -981,7 +981,7 @@ namespace jp
             {
                 if (pgpType == 2)
                 {
-                    SendText += "Content-Type: multipart/encrypted; protocol=\"application/pgp-encrpted\"; boundary=\"" + boundary + "\"\r\n";
+                    SendText += "Content-Type: multipart/encrypted; protocol=\"application/pgp-encrypted\"; boundary=\"" + boundary + "\"\r\n";
                     SendText += "Encrypted: " + SettingInfo.PGPVersion + YR_YN;
                     SendText += "X-PGP-Content-Type: text/plain; charset=" + hmojicode[mojicode] + YR_YN;
 
