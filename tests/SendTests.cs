@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+
+namespace jp.Tests
+{
+    public class SendTests
+    {
+        /// <summary>
+        /// An SMTP server's answers: it takes taro/himitsu by CRAM-MD5 and PLAIN and keeps the
+        /// message of DATA in Data.
+        /// </summary>
+        class Smtpd
+        {
+            public readonly StringBuilder Data = new StringBuilder();
+            public bool Done;
+            bool inData, inCram;
+            const string Challenge = "<1896.697170952@mailhost>";
+
+            public string Answer(string line)
+            {
+                if (inData)
+                {
+                    if (line == ".")
+                    {
+                        inData = false;
+                        Done = true;
+                        return "250 OK\r\n";
+                    }
+                    Data.Append(line + "\r\n");
+                    return null;
+                }
+                if (inCram)
+                {
+                    inCram = false;
+                    string digest = BitConverter.ToString(new HMACMD5(Encoding.ASCII.GetBytes("himitsu"))
+                        .ComputeHash(Encoding.ASCII.GetBytes(Challenge))).Replace("-", "").ToLower();
+                    return Encoding.ASCII.GetString(Convert.FromBase64String(line)) == "taro " + digest ? "235 Authenticated\r\n" : "535 Failed\r\n";
+                }
+                if (line.StartsWith("EHLO")) return "250-mailhost\r\n250-AUTH PLAIN CRAM-MD5\r\n250 HELP\r\n";
+                if (line == "AUTH CRAM-MD5")
+                {
+                    inCram = true;
+                    return "334 " + Convert.ToBase64String(Encoding.ASCII.GetBytes(Challenge)) + "\r\n";
+                }
+                if (line.StartsWith("AUTH PLAIN"))
+                {
+                    return line == "AUTH PLAIN " + Convert.ToBase64String(Encoding.ASCII.GetBytes("taro\0taro\0himitsu")) ? "235 Authenticated\r\n" : "535 Failed\r\n";
+                }
+                if (line == "DATA")
+                {
+                    inData = true;
+                    return "354 End data with <CR><LF>.<CR><LF>\r\n";
+                }
+                return line == "QUIT" ? "221 Bye\r\n" : "250 OK\r\n";
+            }
+
+            public string Header(string name)
+            {
+                string line = Data.ToString().Split(new[] { "\r\n" }, StringSplitOptions.None).First(l => l.StartsWith(name + ": "));
+                return mimedec.DecodeBase64Text(Env.Latin.GetBytes(line.Substring(name.Length + 2)));
+            }
+        }
+
+        [Theory]
+        [InlineData(0, false)]
+        [InlineData(1, false)]
+        [InlineData(2, false)]
+        [InlineData(3, false)]
+        [InlineData(6, true)]
+        public void SendsByEachAuthAndKeepsTheCopyUnderTheListNumber(int smtpType, bool tls)
+        {
+            Env.Reset();
+            SettingInfo.SmtpType = smtpType;
+            SettingInfo.mailssosu = 4;
+            Smtpd smtpd = new Smtpd();
+            Label label = new Label();
+            using (Peer peer = new Peer("220 mailhost ESMTP\r\n", smtpd.Answer, tls ? Peer.Certificate() : null))
+            {
+                SettingInfo.SmtpPort = peer.Port;
+                byte[] body = Unicode2Jis.u2Jis("本文です。\r\n", 0);
+                new Smtp().SendMail(label, "鈴木 <suzuki@example.jp>, hanako@example.jp (花子)", "会議のお知らせ", "", "bcc@example.jp",
+                    body, "", "<seed-1@example.jp>", 0, 0);
+                Assert.Contains("RCPT TO: <suzuki@example.jp>", peer.Lines);
+                Assert.Contains("RCPT TO: <bcc@example.jp>", peer.Lines);
+            }
+            Assert.True(smtpd.Done, label.Text);
+            Assert.Equal("会議のお知らせ", smtpd.Header("Subject"));
+            Assert.Equal("山田 太郎 <taro@example.jp>", smtpd.Header("From"));
+            Assert.Contains("(花子)", smtpd.Header("To").Replace(" ", ""));
+            Assert.Equal("<seed-1@example.jp>", smtpd.Header("References"));
+            Assert.DoesNotContain("bcc@example.jp", smtpd.Data.ToString());
+
+            string line = File.ReadAllLines(Path.Combine(Env.Folder, "sentlist.txt"), Encoding.Unicode).Single();
+            Assert.Equal("5", line.Split('\t')[0]);
+            string copy = File.ReadAllText(Path.Combine(Env.Folder, "messages", "sent", "M5.TXT"), Env.Latin);
+            Assert.Equal(smtpd.Data.ToString(), copy + "\r\n");
+        }
+
+        static Wind Compose(MailClient main, string to, string body)
+        {
+            Wind wind = new Wind();
+            wind.mainForm = main;
+            wind.Show();
+            Application.DoEvents();
+            wind.SetMailTo(to);
+            wind.SetSubject("添付のテスト");
+            Env.Get<RichTextBox>(wind, "richTextBox1").Text = body;
+            return wind;
+        }
+
+        static void Send(Wind wind, Smtpd smtpd)
+        {
+            Env.Call(wind, "toolStripButton1_Click", null, EventArgs.Empty);
+            for (int i = 0; i < 200 && !smtpd.Done; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        [Fact]
+        public void ComposeWindowSendsAnAttachmentUnderItsJapaneseName()
+        {
+            Env.Reset();
+            SettingInfo.IsUseRFC2231 = true;
+            string file = Path.Combine(Path.GetTempPath(), "資料.bin");
+            byte[] bytes = { 0x48, 0x0D, 0x0A, 0x00, 0x01, 0x80, 0xFE, 0xFF };
+            File.WriteAllBytes(file, bytes);
+            MailClient main = Env.Main();
+            Wind wind = Compose(main, "taro@example.jp", "添付します。\n");
+            typeof(Wind).GetField("fileInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(wind, new FileInfo(file));
+            Smtpd smtpd = new Smtpd();
+            using (Peer peer = new Peer("220 mailhost ESMTP\r\n", smtpd.Answer))
+            {
+                SettingInfo.SmtpPort = peer.Port;
+                Send(wind, smtpd);
+            }
+            string data = smtpd.Data.ToString();
+            Assert.Contains("Content-Type: Multipart/Mixed; boundary=", data);
+            Assert.Contains(Encoding.ASCII.GetString(Unicode2Jis.u2Jis("添付します。\r\n", 0)), data);
+            string disposition = data.Split(new[] { "\r\n" }, StringSplitOptions.None).First(l => l.StartsWith("Content-Disposition"));
+            string name = disposition.Substring(disposition.IndexOf("filename*=") + 10);
+            Assert.Equal("資料.bin", mimedec.DecodeRfc2231Text(Env.Latin.GetBytes(name)));
+            Assert.Contains(Convert.ToBase64String(bytes), data);
+            main.Dispose();
+        }
+
+        [Fact]
+        public void PgpEncryptsThroughTheCmdStandInAndGnuPG()
+        {
+            Env.Reset();
+            string home = Path.Combine(Path.GetTempPath(), "jp-tests-gnupg");
+            if (Directory.Exists(home))
+            {
+                Directory.Delete(home, true);
+            }
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("GNUPGHOME", home);
+            string bin = Path.GetDirectoryName(new Uri(typeof(SendTests).Assembly.CodeBase).LocalPath);
+            string stubs = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "..", "stubs"));
+            Environment.SetEnvironmentVariable("PATH", stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Peer.Run("gpg", "--batch --passphrase \"\" --quick-gen-key \"Taro <taro@example.jp>\" future-default default never", home);
+            SettingInfo.PgpKeyName = "gpg";
+            SettingInfo.PGPVersion = "GPG";
+
+            MailClient main = Env.Main();
+            Wind wind = Compose(main, "Taro <taro@example.jp>", "秘密の本文\n");
+            Env.Get<ToolStripComboBox>(wind, "toolStripComboBox2").SelectedIndex = 1;
+            Smtpd smtpd = new Smtpd();
+            using (Peer peer = new Peer("220 mailhost ESMTP\r\n", smtpd.Answer))
+            {
+                SettingInfo.SmtpPort = peer.Port;
+                Send(wind, smtpd);
+            }
+            string data = smtpd.Data.ToString();
+            string armored = data.Substring(data.IndexOf("-----BEGIN PGP MESSAGE-----"));
+            File.WriteAllText(Path.Combine(home, "mail.asc"), armored);
+            Assert.Contains("Taro <taro@example.jp>", Peer.Run("gpg", "--batch --decrypt --output plain mail.asc", home));
+            Assert.Equal(Unicode2Jis.u2Jis("秘密の本文\r\n", 0), File.ReadAllBytes(Path.Combine(home, "plain")));
+            main.Dispose();
+        }
+    }
+}
