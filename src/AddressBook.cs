@@ -25,6 +25,7 @@ namespace jp
         private System.Windows.Forms.Button toButton;
         private System.Windows.Forms.Button ccButton;
         private System.Windows.Forms.Button bccButton;
+        private System.Windows.Forms.Button closeButton;
 
         public AddressBook()
         {
@@ -87,6 +88,11 @@ namespace jp
             AddTo(wind.MailBcc);
         }
 
+        private void closeButton_Click(object sender, EventArgs e)
+        {
+            this.Close();
+        }
+
         private void InitializeComponent()
         {
             this.listBox1 = new System.Windows.Forms.ListBox();
@@ -97,6 +103,7 @@ namespace jp
             this.toButton = new System.Windows.Forms.Button();
             this.ccButton = new System.Windows.Forms.Button();
             this.bccButton = new System.Windows.Forms.Button();
+            this.closeButton = new System.Windows.Forms.Button();
             this.flowLayoutPanel1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -119,9 +126,10 @@ namespace jp
             this.flowLayoutPanel1.Controls.Add(this.toButton);
             this.flowLayoutPanel1.Controls.Add(this.ccButton);
             this.flowLayoutPanel1.Controls.Add(this.bccButton);
+            this.flowLayoutPanel1.Controls.Add(this.closeButton);
             this.flowLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.flowLayoutPanel1.Name = "flowLayoutPanel1";
-            this.flowLayoutPanel1.Size = new System.Drawing.Size(384, 36);
+            this.flowLayoutPanel1.Size = new System.Drawing.Size(464, 36);
             // 
             // addButton
             // 
@@ -158,9 +166,16 @@ namespace jp
             this.bccButton.Text = "Bcc";
             this.bccButton.Click += new System.EventHandler(this.bccButton_Click);
             // 
+            // closeButton
+            // 
+            this.closeButton.Name = "closeButton";
+            this.closeButton.Size = new System.Drawing.Size(70, 28);
+            this.closeButton.Text = "閉じる";
+            this.closeButton.Click += new System.EventHandler(this.closeButton_Click);
+            // 
             // AddressBook
             // 
-            this.ClientSize = new System.Drawing.Size(384, 300);
+            this.ClientSize = new System.Drawing.Size(464, 300);
             this.Controls.Add(this.listBox1);
             this.Controls.Add(this.textBox1);
             this.Controls.Add(this.flowLayoutPanel1);
