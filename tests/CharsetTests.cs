@@ -18,7 +18,7 @@ namespace jp.Tests
         [InlineData(5, "UTF-8")]
         public void EncodedTextReadsBack(int mojicode, string charset)
         {
-            string text = Common + (mojicode >= 1 && mojicode <= 3 ? Jisx0213 : "");
+            string text = Common + (mojicode > 0 ? Jisx0213 : "");
             byte[] bytes = Unicode2Jis.u2Jis(text, mojicode);
 
             if (mojicode <= 2)
