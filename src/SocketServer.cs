@@ -1407,7 +1407,9 @@ namespace jp
 									sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " EXPUNGE" + YR_YN));
 									inputStr = ReadStreamsSSL(sslStream, nstream);
 									IMAPComCount++;
-									Imap4LogOut(receive, ref result, nstream, client, asciiencode, ref inputStr, ref bytes, ref IMAPComCount, inputStr);
+									sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN));
+									inputStr = ReadStreamsSSL(sslStream, nstream);
+									client.Close();
 								}
 								else
 								{

@@ -136,6 +136,14 @@ namespace jp.Tests
                 Assert.Contains(peer.Lines, l => l.EndsWith("EXPUNGE"));
             }
             Assert.StartsWith("削除終了", label.Text);
+            using (Peer peer = new Peer("* OK ready.\r\n", l => Imap(l, MailA), Peer.Certificate()))
+            {
+                SettingInfo.Pop3Port = peer.Port;
+                SettingInfo.Pop3Type = 5;
+                new SocketServer().DeleteMail(label, null, "7");
+                Assert.Contains(peer.Lines, l => l.EndsWith(" LOGOUT"));
+            }
+            Assert.Equal("削除終了\n7", label.Text);
         }
 
         [Fact]
