@@ -36,7 +36,7 @@ namespace jp
 
         /// <summary>
         /// Boundary of a nested multipart part. The constructor scan and the click handler both set
-        /// it, and a later click starts from whatever value the earlier scan left.
+        /// it from the header of each nested container they meet.
         /// </summary>
         private string boundary2 = string.Empty;
         private string mailFileName;
@@ -418,6 +418,31 @@ namespace jp
                                 }
                             }
 
+                            // Each nested container's boundary is taken from its own header, whichever
+                            // part is wanted, so the delimiters of every container are counted.
+                            if (content_type_multiparttenpu)
+                            {
+                                var bResult = textString.ToUpper().IndexOf("BOUNDARY=");
+
+                                if (bResult > 0)
+                                {
+                                    // Upper-casing first keeps boundary2 comparable with the
+                                    // upper-cased lines it is matched against. The index comes
+                                    // from the upper-cased text, so it is used on the same
+                                    // string.
+                                    this.boundary2 = textString.ToUpper().Substring(bResult + 9, textString.Length - bResult - 9);
+
+                                    if (this.boundary2.StartsWith("\"") || this.boundary2.StartsWith("'"))
+                                    {
+                                        this.boundary2 = this.boundary2.TrimStart('\"');
+                                        this.boundary2 = this.boundary2.TrimEnd('\"');
+
+                                        this.boundary2 = this.boundary2.TrimStart('\'');
+                                        this.boundary2 = this.boundary2.TrimEnd('\'');
+                                    }
+                                }
+                            }
+
                             // Header fields are examined only for the wanted part, so the encoding
                             // and file name of other parts are ignored.
                             if (tenpu == num)
@@ -490,6 +515,8 @@ namespace jp
                                             {
                                                 extdName = extdName.TrimEnd(';');
                                             }
+
+                                            extdNameFound = true;
                                         }
                                     }
                                 }
@@ -545,9 +572,8 @@ namespace jp
                                     }
                                     else
                                     {
-                                        // The joined segments are decoded only when a continuation
-                                        // line supplied one. Segments found on the first
-                                        // Content-Disposition line alone are never decoded.
+                                        // The joined segments, from the first Content-Disposition
+                                        // line and its continuation lines, are decoded here.
                                         if (extdNameFound)
                                         {
                                             Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
@@ -590,30 +616,6 @@ namespace jp
                                     if (tResult > 0)
                                     {
                                         content_type_multiparttenpu = true;
-                                        tenpu--;
-                                    }
-                                }
-
-                                if (content_type_multiparttenpu)
-                                {
-                                    var bResult = textString.ToUpper().IndexOf("BOUNDARY=");
-
-                                    if (bResult > 0)
-                                    {
-                                        // Upper-casing first keeps boundary2 comparable with the
-                                        // upper-cased lines it is matched against. The index comes
-                                        // from the upper-cased text, so it is used on the same
-                                        // string.
-                                        this.boundary2 = textString.ToUpper().Substring(bResult + 9, textString.Length - bResult - 9);
-
-                                        if (this.boundary2.StartsWith("\"") || this.boundary2.StartsWith("'"))
-                                        {
-                                            this.boundary2 = this.boundary2.TrimStart('\"');
-                                            this.boundary2 = this.boundary2.TrimEnd('\"');
-
-                                            this.boundary2 = this.boundary2.TrimStart('\'');
-                                            this.boundary2 = this.boundary2.TrimEnd('\'');
-                                        }
                                     }
                                 }
 

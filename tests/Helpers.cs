@@ -61,6 +61,48 @@ namespace jp.Tests
             return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
         }
 
+        /// <summary>
+        /// Runs an action that opens modal dialogs and answers them as a user would: each message
+        /// box is read and closed, and a save dialog, if given, is given the path and saved.
+        /// Returns the message boxes' texts.
+        /// </summary>
+        public static List<string> Answering(Action action, System.Windows.Forms.FileDialog save = null, string path = null)
+        {
+            List<string> texts = new List<string>();
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (System.Windows.Forms.Form form in new System.Collections.ArrayList(System.Windows.Forms.Application.OpenForms))
+                {
+                    if (form.GetType().Name == "MessageBoxForm")
+                    {
+                        texts.Add(Get<string>(form, "msgbox_text"));
+                        form.Close();
+                    }
+                }
+                if (save != null)
+                {
+                    BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                    var name = (System.Windows.Forms.ComboBox)typeof(System.Windows.Forms.FileDialog).GetField("fileNameComboBox", flags).GetValue(save);
+                    if (name.FindForm() != null && name.FindForm().Visible)
+                    {
+                        name.Text = path;
+                        ((System.Windows.Forms.Button)typeof(System.Windows.Forms.FileDialog).GetField("openSaveButton", flags).GetValue(save)).PerformClick();
+                    }
+                }
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            return texts;
+        }
+
         /// <summary>The main window, loaded as the program starts it.</summary>
         public static MailClient Main()
         {

@@ -169,19 +169,33 @@ namespace jp.Tests
         }
 
         [Fact]
-        public void SaveDialogHasAButtonPerAttachmentNestedPartsIncluded()
+        public void SaveDialogHasAButtonPerAttachmentNestedPartsIncludedAndSavesEach()
         {
             Env.Reset();
             File.WriteAllText(Path.Combine(Env.Folder, "messages", "M1.TXT"),
                 "Subject: parts\r\nContent-Type: multipart/mixed; boundary=\"outer\"\r\n\r\n"
+                + "--outer\r\nContent-Type: application/octet-stream\r\nContent-Transfer-Encoding: base64\r\n\r\nZmlyc3Q=\r\n"
                 + "--outer\r\nContent-Type: multipart/alternative; boundary=\"inner\"\r\n\r\n"
                 + "--inner\r\nContent-Type: text/plain\r\n\r\ntext\r\n"
                 + "--inner\r\nContent-Type: text/html\r\n\r\n<p>html</p>\r\n--inner--\r\n"
+                + "--outer\r\nContent-Type: multipart/related; boundary=\"other\"\r\n\r\n"
+                + "--other\r\nContent-Type: text/plain\r\n\r\nrelated\r\n--other--\r\n"
                 + "--outer\r\nContent-Type: application/octet-stream\r\nContent-Transfer-Encoding: base64\r\n"
                 + "Content-Disposition: attachment; filename*=UTF-8''%E8%B3%87%E6%96%99.txt\r\n\r\nSGVsbG8=\r\n--outer--\r\n");
             MailSave save = new MailSave("1", "");
             FlowLayoutPanel panel = Env.Get<FlowLayoutPanel>(save, "flowLayoutPanel1");
-            Assert.Equal(new[] { "button0", "button1", "button2", "button3" }, panel.Controls.Cast<Control>().Select(c => c.Name));
+            Assert.Equal(new[] { "button0", "button1", "button2", "button3", "button4", "button5" }, panel.Controls.Cast<Control>().Select(c => c.Name));
+
+            // the part before a container, a part of the first of two containers, the last attachment
+            string n = Environment.NewLine;
+            string[] saved = { "first", "text" + n, "<p>html</p>" + n, "related" + n, "Hello" };
+            for (int i = 1; i <= 5; i++)
+            {
+                string file = Path.Combine(Env.Folder, "tmp", "saved" + i);
+                Env.Answering(() => Env.Call(save, "button1_Click", panel.Controls["button" + i], EventArgs.Empty),
+                    Env.Get<SaveFileDialog>(save, "saveFileDialog1"), file);
+                Assert.Equal(saved[i - 1], File.ReadAllText(file));
+            }
         }
     }
 }
