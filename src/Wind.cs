@@ -139,6 +139,14 @@ namespace jp
             // 5 UTF-8. The charset name tables below must keep this order.
             int charset = charsetComboBox1.SelectedIndex;
 
+            // The PGP modes send the body alone, so an attachment would be lost without a word.
+            if (this.fileInfo != null && toolStripComboBox2.SelectedIndex != 0)
+            {
+                MessageBox.Show("PGPの送信方法では添付ファイルを送信できません。", "失敗",
+                                MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+
             string mes;
             if (SettingInfo.ConfirmSendTo)
             {
@@ -229,9 +237,12 @@ namespace jp
                 proc.StartInfo.CreateNoWindow = false;
                 proc.StartInfo.UseShellExecute = false;
                 proc.Start();
-                proc.WaitForExit();
                 StreamReader feedback = proc.StandardError;
                 string gpgError = feedback.ReadToEnd();
+                proc.WaitForExit();
+                proc.Dispose();
+                // The plain body is not left behind once it is encrypted.
+                File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + TEMP_MAIL);
 
                 // The exit code is not read. A missing output file is the only failure signal, and
                 // the tool's stderr is shown to the user.
@@ -315,6 +326,8 @@ namespace jp
                      // If the passphrase dialog is cancelled, the send stops before any tool runs.
                      if (ps.ShowDialog(this) != DialogResult.OK)
                      {
+                        ps.Dispose();
+                        File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + TEMP_MAIL);
                         return;
                         }
                     string pass = ps.textBox1.Text;
@@ -330,9 +343,11 @@ namespace jp
                 proc.StartInfo.CreateNoWindow = false;
                 proc.StartInfo.UseShellExecute = false;
                 proc.Start();
-                proc.WaitForExit();
                 StreamReader feedback = proc.StandardError;
                 string gpgError = feedback.ReadToEnd();
+                proc.WaitForExit();
+                proc.Dispose();
+                File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + TEMP_MAIL);
                 if (!File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
                 {
                     MessageBox.Show(ERR_PGP_MES + gpgError, "失敗",
@@ -373,6 +388,7 @@ namespace jp
                     PGPPassword ps= new PGPPassword();
                     if (ps.ShowDialog(this) != DialogResult.OK)
                     {
+                        ps.Dispose();
                         return;
                     }
                     string pass = ps.textBox1.Text;
@@ -390,9 +406,10 @@ namespace jp
                 proc.StartInfo.CreateNoWindow = false;
                 proc.StartInfo.UseShellExecute = false;
                 proc.Start();
-                proc.WaitForExit();
                 StreamReader feedback = proc.StandardError;
                 string gpgError = feedback.ReadToEnd();
+                proc.WaitForExit();
+                proc.Dispose();
                 if (!File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
                 {
                     MessageBox.Show(ERR_PGP_MES + gpgError, "失敗",
@@ -436,6 +453,7 @@ namespace jp
                     PGPPassword ps= new PGPPassword();
                     if (ps.ShowDialog(this) != DialogResult.OK)
                     {
+                        ps.Dispose();
                         return;
                     }
                     string pass = ps.textBox1.Text;
@@ -456,9 +474,10 @@ namespace jp
                 proc.StartInfo.CreateNoWindow = false;
                 proc.StartInfo.UseShellExecute = false;
                 proc.Start();
-                proc.WaitForExit();
                 StreamReader feedback = proc.StandardOutput;
                 string gpgError = feedback.ReadToEnd();
+                proc.WaitForExit();
+                proc.Dispose();
                 if (!File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
                 {
                     MessageBox.Show(ERR_PGP_MES + gpgError, "失敗",
@@ -505,7 +524,7 @@ namespace jp
 
                 // 本文ヘッダ
                 string head1 = "--" + boundary + "\r\nContent-Type: text/plain; charset=" + charsetName +
-                                    "\r\nContent-Transfer-Encoding: 7bit\r\n\r\n";
+                                    "\r\nContent-Transfer-Encoding: " + (charset == 5 || charset == 3 ? "8" : "7") + "bit\r\n\r\n";
                 // Passing the string length as the byte count works because ASCII encodes one byte
                 // per character. The header must stay pure ASCII.
                 ms.Write(System.Text.Encoding.ASCII.GetBytes(head1), 0, head1.Length);
@@ -575,8 +594,8 @@ namespace jp
                     DateTime now = DateTime.Now;
                     string boundarys1 = now.ToString().Replace(' ', '_');
                     // The sender address is appended to the time string, which makes the boundary
-                    // less likely to repeat across senders.
-                    string boundarys2 = boundarys1 + SettingInfo.MailAddress;
+                    // less likely to repeat across senders. A boundary may not hold its at-sign.
+                    string boundarys2 = boundarys1 + SettingInfo.MailAddress.Replace('@', '.');
 
                     System.Text.Encoding ae = Encoding.ASCII;
 
@@ -634,7 +653,7 @@ namespace jp
 
         /// <summary>
         /// Builds the confirmation text, one line per recipient. "Name &lt;addr&gt;" becomes "Name
-        /// &lt;addr&gt;". "addr (Name)" becomes "addr (Name". Anything else is copied as is.
+        /// &lt;addr&gt;". "addr (Name)" becomes "addr (Name)". Anything else is copied as is.
         /// </summary>
         static string getAddresssList(string mes, string[] rcpts)
         {
@@ -661,11 +680,11 @@ namespace jp
                     if (m.Success)
                     {
                         Match m1 = Regex.Match(rcpt, "^.+(\\(.*)\\)$");
-                        // The group keeps the opening parenthesis, so the closing one is not added
+                        // The group keeps the opening parenthesis, so only the closing one is added
                         // back when the line is built.
                         if (m1.Success && m1.Value.Length > 0)
                         {
-                            mes = mes + m.Groups[1].Value + " (" + m1.Groups[1].Value + "\n";
+                            mes = mes + m.Groups[1].Value + " " + m1.Groups[1].Value + ")\n";
                         }
                         else
                         {
@@ -711,16 +730,16 @@ namespace jp
         }
 
         /// <summary>
-        /// Percent-encodes bytes for RFC 2231. Only 0-9, A-Z and a-z pass through unchanged, a
-        /// space becomes '+', and every other byte becomes %XX in upper-case hex. For example,
-        /// bytes 41 20 2E give "A+%2E".
+        /// Percent-encodes bytes for RFC 2231. Only 0-9, A-Z and a-z pass through unchanged, and
+        /// every other byte, a space too, becomes %XX in upper-case hex. For example, bytes 41 20
+        /// 2E give "A%20%2E".
         /// </summary>
         private string UrlEncode(byte[] s)
         {
             StringBuilder builder = new StringBuilder();
             foreach (byte b in s)
             {
-                if (b == 0x20) builder.Append('+');
+                if (b == 0x20) builder.Append("%20");
                 else if ((0x30 <= b && b <= 0x39)  // [0-9]
                       || (0x41 <= b && b <= 0x5a)  // [A-Z]
                       || (0x61 <= b && b <= 0x7a)) // [a-z]
@@ -1071,13 +1090,20 @@ namespace jp
             feedback = proc.StandardError;
             string gpgError = feedback.ReadToEnd();
             proc.WaitForExit();
-            // A missing file means the export failed, and nothing is inserted. The exported key is
-            // read as UTF-8 and then deleted so it does not linger in tmp.
+            proc.Dispose();
+            // A missing or empty file means the export failed: nothing is inserted and the tool's
+            // error is shown. The exported key is read as UTF-8 and then deleted so it does not
+            // linger in tmp.
+            string text = string.Empty;
             if (File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename))
             {
-                string text = File.ReadAllText(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename,Encoding.UTF8);
+                text = File.ReadAllText(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename,Encoding.UTF8);
                 richTextBox1.SelectedText = text;
                 File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename);
+            }
+            if (text.Length == 0)
+            {
+                MessageBox.Show(this, gpgError, "失敗", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 

@@ -136,6 +136,11 @@ namespace jp.Tests
             Wind wind = Compose(main, "taro@example.jp", "添付します。\n");
             typeof(Wind).GetField("fileInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .SetValue(wind, new FileInfo(file));
+            // The PGP modes send the body alone: the send is refused rather than losing the file.
+            Env.Get<ToolStripComboBox>(wind, "toolStripComboBox2").SelectedIndex = 1;
+            Assert.Contains("添付ファイル", Env.Answering(() => Env.Call(wind, "toolStripButton1_Click", null, EventArgs.Empty)).Single());
+            Assert.Empty(wind.OwnedForms);
+            Env.Get<ToolStripComboBox>(wind, "toolStripComboBox2").SelectedIndex = 0;
             Smtpd smtpd = new Smtpd();
             using (Peer peer = new Peer("220 mailhost ESMTP\r\n", smtpd.Answer))
             {
@@ -184,6 +189,19 @@ namespace jp.Tests
             File.WriteAllText(Path.Combine(home, "mail.asc"), armored);
             Assert.Contains("Taro <taro@example.jp>", Peer.Run("gpg", "--batch --decrypt --output plain mail.asc", home));
             Assert.Equal(Unicode2Jis.u2Jis("秘密の本文\r\n", 0), File.ReadAllBytes(Path.Combine(home, "plain")));
+            Assert.False(File.Exists(Path.Combine(Env.Folder, "tmp", "mail.tmp")));
+
+            // PGP/MIME signature over a UTF-8 body: its part says 8bit
+            wind = Compose(main, "Taro <taro@example.jp>", "署名の本文\n");
+            Env.Get<ToolStripComboBox>(wind, "charsetComboBox1").SelectedIndex = 5;
+            Env.Get<ToolStripComboBox>(wind, "toolStripComboBox2").SelectedIndex = 5;
+            smtpd = new Smtpd();
+            using (Peer peer = new Peer("220 mailhost ESMTP\r\n", smtpd.Answer))
+            {
+                SettingInfo.SmtpPort = peer.Port;
+                Send(wind, smtpd);
+            }
+            Assert.Contains("charset=UTF-8\r\nContent-Transfer-Encoding: 8bit\r\n\r\n署名の本文", Encoding.UTF8.GetString(Env.Latin.GetBytes(smtpd.Data.ToString())));
             main.Dispose();
         }
     }
