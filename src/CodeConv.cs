@@ -45,11 +45,11 @@ namespace jp
     0x8541,0x0865,0x8166,0x0892,0x0000,0x0000,0x8544,0x8198,0x084C,0x8545,
     0x0000,0x8547,0x81CA,0x8548,0x0000,0x095C,0x818B,0x817D,0x854B,0x854C,
     0x084C,0x0000,0x0000,0x854D,0x0855,0x0000,0x8553,0x0000,0x0000,0x0000,
-    0x839F,0x83A0,0x083A,0x83A2,0x83A3,0x83A4,0x83A5,0x83A6,0x83A7,0x83A8,
-    0x83A9,0x83AA,0x83AB,0x83AC,0x83AD,0x83AE,0x83AF,0x0000,0x83B0,0x83BA,
+    0x839F,0x83A0,0x83A1,0x83A2,0x83A3,0x83A4,0x83A5,0x83A6,0x83A7,0x83A8,
+    0x83A9,0x83AA,0x83AB,0x83AC,0x83AD,0x83AE,0x83AF,0x0000,0x83B0,0x83B1,
     0x83B2,0x83B3,0x83B4,0x83B5,0x83B6,0x0000,0x0000,0x0000,0x0000,0x0000,
     0x0000,0x0000,0x83BF,0x83C0,0x83C1,0x83C2,0x83C3,0x83C4,0x83C5,0x83C6,
-    0x83C7,0x83C8,0x83C9,0x83CA,0x83CB,0x83CC,0x83CD,0x83CC,0x83CF,0x83D7,
+    0x83C7,0x83C8,0x83C9,0x83CA,0x83CB,0x83CC,0x83CD,0x83CE,0x83CF,0x83D7,
     0x83D0,0x83D1,0x83D2,0x83D3,0x83D4,0x83D5,0x83D6,0x0000,0x0000,0x0000,
     0x0000,0x0000};
 
@@ -72,25 +72,30 @@ namespace jp
             
             ms = new MemoryStream();
                    
-            // The loop body runs once; the called routines walk the rest of the input, chaining
-            // into each other through escapes.
+            // The called routines walk the input up to the next escape and return there; each
+            // turn of this loop dispatches one escape, so a switch does not nest the calls deeper.
             while (jiscount < from.Length)
             {
                 ken = from[jiscount];
                 if (from[jiscount] == 0x1b)
                 {
                     codekae();
-                    break;
                 }
-                if (from[jiscount] == 0x00)
+                else if (from[jiscount] == 0x00)
                 {
                     break;
                 }
-                // Steps back one so that romaji, which advances before reading, starts at the
-                // first byte.
-                jiscount--;
-                romaji();
-                break;
+                else
+                {
+                    // Steps back one so that romaji, which advances before reading, starts at the
+                    // first byte.
+                    jiscount--;
+                    romaji();
+                }
+                if (jiscount >= from.Length || from[jiscount] != 0x1b)
+                {
+                    break;
+                }
             }
 
             return ms.ToArray();
@@ -116,6 +121,7 @@ namespace jp
                 // ESC $ ( picks a further set by its final byte: O and Q map through jis21, P
                 // through jis22, D is handled as single-byte text.
                 jiscount++;
+                if(jiscount >= from.Length ){return;}
                 ken = from[jiscount];
                 if (ken == 'O')
                 {
@@ -161,6 +167,7 @@ namespace jp
         private static void codekae3() 
         {
             jiscount++;
+            if(jiscount >= from.Length ){return;}
             ken = from[jiscount];
             if(ken=='@') {
                 shinjis();
@@ -172,6 +179,7 @@ namespace jp
         private static void codekae4()
         {
             jiscount++;
+            if(jiscount >= from.Length ){return;}
             ken = from[jiscount];
             if(ken=='A') {
                 iso88591();
@@ -189,6 +197,7 @@ namespace jp
         private static void codekae() 
         {
             jiscount++;
+            if(jiscount >= from.Length ){return;}
             ken = from[jiscount];
             if (ken == 0x00)
             {
@@ -218,7 +227,6 @@ namespace jp
                 jiscount++;
                 ken = from[jiscount];
                 if(ken== 0x1b ){
-                    codekae();
                     return;
                 }else if (ken == 0x00){
                     return;
@@ -253,11 +261,12 @@ namespace jp
                 ken1 = from[jiscount];
                 if(ken1==0x00){return;}
                 else if(ken1==0x1b){
-                    codekae();
                     return;
-                }else if(ken1==0x0a){
-                    break;
-                }else if(ken1==0x0d){
+                }else if(ken1==0x0a || ken1==0x0d){
+                    // A line break ends the two-byte text, as kaigyo does in the other modes.
+                    ms.WriteByte(ken1);
+                    sjiscount++;
+                    romaji();
                     return;
                 }
                 jiscount++;
@@ -268,11 +277,13 @@ namespace jp
                 ken2 = from[jiscount];
                 if( ken1==0x0e ) {
                 	shinjispre();
+                	return;
                 }else{
                   d = 6;
-                  if(ken2==0x0a) {
-                  	break;
-            	  }else if(ken2==0x0d) {
+                  if(ken2==0x0a || ken2==0x0d) {
+                  	ms.WriteByte(ken2);
+                  	sjiscount++;
+                  	romaji();
                   	return;
                   }
                   // Converts a JIS row and cell to Shift_JIS: rows 1 to 62 use leads 0x81 to 0x9F,
@@ -313,18 +324,20 @@ namespace jp
                 ken1 = from[jiscount];
                 if(ken1==0x00){return;}
                 else if(ken1==0x1b) {
-                    codekae();
                     return;
                 }else if(ken1==0x0a || ken1==0x0d) {
                     kaigyo();
+                    return;
                 }else{
                     d = 7;
                 	jiscount++;
+                    if(jiscount >= from.Length ){return;}
                     ken2 = from[jiscount];
-                    // ken1 was already checked for line breaks above, so this branch is never
-                    // taken.
-                    if(ken1==0x0a || ken1==0x0d) {
+                    // A line break as the second byte ends the line; the lone first byte is dropped.
+                    if(ken2==0x0a || ken2==0x0d) {
+                        ken1 = ken2;
                         kaigyo();
+                        return;
                     }else{
                         ken1  -= 0x20;
                         ken2  -= 0x20;
@@ -361,13 +374,14 @@ namespace jp
                 ken1 = from[jiscount];
                 if(ken1==0x00){return;}
                 else if(ken1==0x1b) {
-                    codekae();
                     return;
                 }else if(ken1==0x0a || ken1==0x0d) {
                     kaigyo();
+                    return;
                 }else{
                     d = 8;
                     jiscount++;
+                    if(jiscount >= from.Length ){return;}
                     ken2 = from[jiscount];
                     ken1  -= 0x20;
                     ken2  -= 0x20;
@@ -418,10 +432,8 @@ namespace jp
                 ms.WriteByte(ken1);
                 // The written-byte count is stepped back by two while only one byte is written.
                 sjiscount -= 2; 
-            }else{
-                jiscount++;
             }
-            // Recurses on each further '!'; long runs add one stack frame each.
+            // jiscount still points at the line break, so romaji goes on from the byte after it.
             ken5 = from[jiscount];
             if(ken5=='!') {
                 kaigyo2();
@@ -439,7 +451,6 @@ namespace jp
                 ken = from[jiscount];
                 if(ken==0x00) {return;}
                 else if(ken==0x1b){
-            	    codekae();
             	    return;
                 }else if(ken==0x0f){
                     romaji();
@@ -463,9 +474,9 @@ namespace jp
                 ken = from[jiscount];
                 if(ken==0x00) {return;}
                 else if(ken==0x1b) {
-                    codekae();
                     return;
                 }else if(ken==0x0a || ken==0x0d){
+                    ken1 = ken;
                     kaigyo();
                     return;
                 }else if(ken>=0x20 && ken<0x7f){
@@ -492,9 +503,9 @@ namespace jp
                 ken = from[jiscount];
                 if(ken==0x00) { return; }
                 else if(ken==0x1b) {
-                    codekae();
                     return;
                 }else if(ken==0x0a || ken==0x0d){
+                    ken1 = ken;
                     kaigyo();
                     return;
                 }else if(ken>=0x20 && ken<0x7f){
@@ -519,9 +530,9 @@ namespace jp
                 ken = from[jiscount];
                 if(ken==0x00) { return; }
                 else if(ken==0x1b) {
-                    codekae();
         	        return;
                 }else if(ken==0x0a || ken==0x0d){
+                    ken1 = ken;
         	        kaigyo();
         	        return;
                 }else{

@@ -41,6 +41,30 @@ namespace jp.Tests
             Assert.Equal("?", Charmap.Sjis2004Byte2String(Unicode2Jis.u2Jis("\U0001F600", 3)));
         }
 
+        [Theory]
+        [InlineData("\u001b$B0!0!\r\n0!\u001b(B after", "亜亜\r\n0! after")]   // a line break in two-byte text
+        [InlineData("\u001b$(Q0!\r\nabc", "亜\r\nabc")]                     // a pair ending in 0x21, then a line break
+        [InlineData("\u001b(I12\r\nabc", "ｱｲ\r\nabc")]                       // a line break in kana
+        [InlineData("abc\u001b", "abc")]                                     // cut after ESC
+        [InlineData("abc\u001b$(", "abc")]                                   // cut after ESC $ (
+        [InlineData("\u001b$(Q0!0", "亜")]                                   // cut in a pair
+        public void JisReadsBackAcrossLineBreaksAndCutInput(string jis, string text)
+        {
+            Assert.Equal(text, Charmap.Sjis2004Byte2String(CodeConv.jis2sjis(Env.Latin.GetBytes(jis))));
+        }
+
+        [Fact]
+        public void LongTextWithManySwitchesAndACutPairDecode()
+        {
+            StringBuilder jis = new StringBuilder();
+            for (int i = 0; i < 200000; i++)
+            {
+                jis.Append("\u001b$B0!\u001b(Ba");
+            }
+            Assert.Equal(400000, Charmap.Sjis2004Byte2String(CodeConv.jis2sjis(Env.Latin.GetBytes(jis.ToString()))).Length);
+            Assert.Equal("A?", Charmap.Sjis2004Byte2String(new byte[] { 0x41, 0x88 }));
+        }
+
         [Fact]
         public void ShiftJis2004TableHasBothPlanesAndTheKana()
         {
