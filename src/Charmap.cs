@@ -53,7 +53,7 @@ namespace jp
 
       /// <summary>
       /// Reads lead bytes below 0xA1 or above 0xDF as the first of a pair and consumes the next
-      /// byte too; a lead byte as the last input byte reads past the end of the array.
+      /// byte too; a lead byte as the last input byte, a cut pair, becomes "?".
       /// </summary>
       public static string Sjis2004Byte2String(byte[] f)
       {
@@ -78,7 +78,7 @@ namespace jp
             {
                 if (f[i] < 0xa1 || 0xdf < f[i])
                 {
-                    int c = strarray[f[i] * 0x100 + f[i + 1]];
+                    int c = i + 1 < f.Length ? strarray[f[i] * 0x100 + f[i + 1]] : '?';
                     s.Write(BitConverter.GetBytes(c), 0, 4);
                     i++;
                 }

@@ -168,9 +168,9 @@ namespace jp
             Encoding UFT8 = Encoding.GetEncoding("ISO-8859-1");
             string sip = UFT8.GetString(txt_enc);
 
-            // Splits "charset'lang'value". The language part may hold at most two characters, so
-            // "utf-8'ja'%E3…" matches but a longer language tag does not.
-            Regex regex1 = new Regex(@"^(?<encode>.*)'.?.?'(?<japEncode>.*)$");
+            // Splits "charset'lang'value". The language part may be empty or a tag of any length,
+            // such as "ja" or "ja-JP".
+            Regex regex1 = new Regex(@"^(?<encode>.*)'[^']*'(?<japEncode>.*)$");
 
             if (regex1.IsMatch(sip))
             {
