@@ -367,8 +367,7 @@ namespace jp
             else if (SettingInfo.SmtpType == 5)
             {
                 ssl.Write(enc.GetBytes("EHLO " + hostName + YR_YN));
-                getSize = ssl.Read(bytes, 0, bytes.Length);
-                str = enc.GetString(bytes, 0, getSize);
+                str = ReadReplySSL(ssl, enc, bytes);
 
                 if (str.StartsWith("250"))
                 {
@@ -387,8 +386,7 @@ namespace jp
             else if (SettingInfo.SmtpType == 6)
             {
                 ssl.Write(enc.GetBytes("EHLO " + hostName + YR_YN));
-                getSize = ssl.Read(bytes, 0, bytes.Length);
-                str = enc.GetString(bytes, 0, getSize);
+                str = ReadReplySSL(ssl, enc, bytes);
 
                 if (str.StartsWith("250"))
                 {
@@ -448,8 +446,7 @@ namespace jp
             else
             {
                 ssl.Write(enc.GetBytes("EHLO " + hostName + YR_YN));
-                getSize = ssl.Read(bytes, 0, bytes.Length);
-                str = enc.GetString(bytes, 0, getSize);
+                str = ReadReplySSL(ssl, enc, bytes);
 
                 if (str.StartsWith("250"))
                 {
@@ -474,8 +471,8 @@ namespace jp
                 msPlainEnc.Write(encodeUTF8.GetBytes(SettingInfo.UserName), 0
                     , encodeUTF8.GetBytes(SettingInfo.UserName).Length);
                 msPlainEnc.WriteByte(0);
-                msPlainEnc.Write(encodeUTF8.GetBytes(SettingInfo.Password), 0
-                    , encodeUTF8.GetBytes(SettingInfo.Password).Length);
+                msPlainEnc.Write(encodeUTF8.GetBytes(pass), 0
+                    , encodeUTF8.GetBytes(pass).Length);
 
                 string auth_str = Convert.ToBase64String(msPlainEnc.ToArray());
                 ssl.Write(enc.GetBytes("AUTH PLAIN " + auth_str + YR_YN));
@@ -561,6 +558,14 @@ namespace jp
                 ssl.Write(strbuf);
                 getSize = ssl.Read(bytes, 0, bytes.Length);
                 str = enc.GetString(bytes, 0, getSize);
+                // A refused message is not kept or listed as sent.
+                if (!str.StartsWith("250"))
+                {
+                    sending.Text = STRING_ERROR + str;
+                    SendQuitCommandSSL(ssl, enc, ref inputString, ref bytes, ref getSize);
+                    cl.Close();
+                    return;
+                }
 
                 SettingInfo.mailssosu++;
                 //ローカルへ保存
@@ -616,6 +621,23 @@ namespace jp
             {
                 cl.Close();
             }
+        }
+
+        /// <summary>
+        /// Reads a reply over TLS up to its last line, the one with a space after the code, so a
+        /// multi-line reply that takes several reads is taken whole.
+        /// </summary>
+        private static string ReadReplySSL(SslStream ssl, Encoding enc, byte[] bytes)
+        {
+            string str = string.Empty;
+            int getSize;
+            do
+            {
+                getSize = ssl.Read(bytes, 0, bytes.Length);
+                str += enc.GetString(bytes, 0, getSize);
+            }
+            while (getSize > 0 && !Regex.IsMatch(str, @"(^|\n)\d{3} [^\n]*\n$"));
+            return str;
         }
 
         private static void SendQuitCommandSSL(SslStream sslStream, Encoding asciiencode, 
@@ -784,8 +806,8 @@ namespace jp
                 msPlainEnc.Write(encodeUTF8.GetBytes(SettingInfo.UserName), 0
                     , encodeUTF8.GetBytes(SettingInfo.UserName).Length);
                 msPlainEnc.WriteByte(0);
-                msPlainEnc.Write(encodeUTF8.GetBytes(SettingInfo.Password), 0
-                    , encodeUTF8.GetBytes(SettingInfo.Password).Length);
+                msPlainEnc.Write(encodeUTF8.GetBytes(pass), 0
+                    , encodeUTF8.GetBytes(pass).Length);
 
                 string auth_str = Convert.ToBase64String(msPlainEnc.ToArray());
                 WriteStream(stream, "AUTH PLAIN " + auth_str + YR_YN);
@@ -827,7 +849,7 @@ namespace jp
             foreach (string tostr in mArray)
             {
                 WriteStream(stream, "RCPT TO: <" + tostr + ">\r\n");
-                str = ReadStream(stream);
+                str = ReadStreams(stream);
 
                 if (str.StartsWith("25"))
                 {
@@ -866,6 +888,14 @@ namespace jp
                 str = ReadStreams(stream);
                 
                 SendQutCommand(stream, enc, ref inputString, ref bytes);
+                // A refused message is not kept or listed as sent.
+                if (!str.StartsWith("250"))
+                {
+                    sending.Text = STRING_ERROR + str;
+                    cl.Close();
+                    sending.Text += "\n送信失敗しました";
+                    return;
+                }
 
                 SettingInfo.mailssosu++;
                 //ローカルへ保存

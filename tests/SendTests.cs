@@ -18,7 +18,7 @@ namespace jp.Tests
         class Smtpd
         {
             public readonly StringBuilder Data = new StringBuilder();
-            public bool Done;
+            public bool Done, Refuse;
             bool inData, inCram;
             const string Challenge = "<1896.697170952@mailhost>";
 
@@ -30,7 +30,7 @@ namespace jp.Tests
                     {
                         inData = false;
                         Done = true;
-                        return "250 OK\r\n";
+                        return Refuse ? "552 5.3.4 Message size exceeds fixed limit\r\n" : "250 OK\r\n";
                     }
                     Data.Append(line + "\r\n");
                     return null;
@@ -42,7 +42,12 @@ namespace jp.Tests
                         .ComputeHash(Encoding.ASCII.GetBytes(Challenge))).Replace("-", "").ToLower();
                     return Encoding.ASCII.GetString(Convert.FromBase64String(line)) == "taro " + digest ? "235 Authenticated\r\n" : "535 Failed\r\n";
                 }
-                if (line.StartsWith("EHLO")) return "250-mailhost\r\n250-AUTH PLAIN CRAM-MD5\r\n250 HELP\r\n";
+                // longer than one 256-byte read
+                if (line.StartsWith("EHLO")) return "250-mailhost.example.jp Hello, pleased to meet you\r\n250-PIPELINING\r\n250-SIZE 10240000\r\n"
+                    + "250-ETRN\r\n250-ENHANCEDSTATUSCODES\r\n250-8BITMIME\r\n250-DSN\r\n250-SMTPUTF8\r\n250-CHUNKING\r\n"
+                    + "250-X-EXTENSION-ONE\r\n250-X-EXTENSION-TWO\r\n250-X-EXTENSION-THREE\r\n250-AUTH PLAIN CRAM-MD5\r\n250 HELP\r\n";
+                // longer than one 64-byte read
+                if (line.StartsWith("RCPT")) return "250 2.1.5 Ok, the recipient is accepted and will be delivered to its mailbox\r\n";
                 if (line == "AUTH CRAM-MD5")
                 {
                     inCram = true;
@@ -68,15 +73,21 @@ namespace jp.Tests
         }
 
         [Theory]
-        [InlineData(0, false)]
-        [InlineData(1, false)]
-        [InlineData(2, false)]
-        [InlineData(3, false)]
-        [InlineData(6, true)]
-        public void SendsByEachAuthAndKeepsTheCopyUnderTheListNumber(int smtpType, bool tls)
+        [InlineData(0, false, "")]
+        [InlineData(1, false, "")]
+        [InlineData(2, false, "")]
+        [InlineData(3, false, "himitsu")]   // PLAIN with an SMTP password of its own
+        [InlineData(6, true, "")]
+        [InlineData(7, true, "himitsu")]
+        public void SendsByEachAuthAndKeepsTheCopyUnderTheListNumber(int smtpType, bool tls, string smtpPass)
         {
             Env.Reset();
             SettingInfo.SmtpType = smtpType;
+            if (smtpPass.Length > 0)
+            {
+                SettingInfo.Password = "pop-password";
+                SettingInfo.SMTPPass = smtpPass;
+            }
             SettingInfo.mailssosu = 4;
             Smtpd smtpd = new Smtpd();
             Label label = new Label();
@@ -100,6 +111,26 @@ namespace jp.Tests
             Assert.Equal("5", line.Split('\t')[0]);
             string copy = File.ReadAllText(Path.Combine(Env.Folder, "messages", "sent", "M5.TXT"), Env.Latin);
             Assert.Equal(smtpd.Data.ToString(), copy + "\r\n");
+        }
+
+        [Theory]
+        [InlineData(0, false)]
+        [InlineData(4, true)]
+        public void RefusedMessageIsNeitherKeptNorListedAsSent(int smtpType, bool tls)
+        {
+            Env.Reset();
+            SettingInfo.SmtpType = smtpType;
+            Smtpd smtpd = new Smtpd { Refuse = true };
+            Label label = new Label();
+            using (Peer peer = new Peer("220 mailhost ESMTP\r\n", smtpd.Answer, tls ? Peer.Certificate() : null))
+            {
+                SettingInfo.SmtpPort = peer.Port;
+                new Smtp().SendMail(label, "hanako@example.jp", "大きな添付", "", "", Unicode2Jis.u2Jis("本文\r\n", 0), "", "", 0, 0);
+            }
+            Assert.Contains("552", label.Text);
+            Assert.False(File.Exists(Path.Combine(Env.Folder, "sentlist.txt")));
+            Assert.Empty(Directory.GetFiles(Path.Combine(Env.Folder, "messages", "sent")));
+            Assert.Equal(0, SettingInfo.mailssosu);
         }
 
         static Wind Compose(MailClient main, string to, string body)
