@@ -366,7 +366,8 @@ namespace jp
 			}
 
 			Match result_date = Regex.Match(inputStr, "^.+(<.+>).*$");
-			if (!result_date.Success)
+			// Only APOP needs the greeting's timestamp; USER and PASS go on without one.
+			if (!result_date.Success && SettingInfo.Pop3Type == 1)
 			{
 				setStatusMessage(receive, result_date.Value);
 				try
@@ -607,7 +608,7 @@ namespace jp
 									string num = lines[i].Split(' ')[0].Trim();
 									if (!string.IsNullOrEmpty(num))
 									{
-										if (lines[i].IndexOf(deleteUidl, StringComparison.Ordinal) >= 0)
+										if (lines[i].Trim().Split(' ').Length > 1 && lines[i].Trim().Split(' ')[1] == deleteUidl)
 										{
 											WriteStream(stream, "DELE " + num + YR_YN);
 											inputStr = ReadStream(stream);
@@ -1118,7 +1119,8 @@ namespace jp
 				WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " AUTHENTICATE CRAM-MD5" + YR_YN);
 				// Passwordを送信し正常に受理されたかどうかを確認する
 				string authStr = ReadStreams(stream);
-				if (authStr.IndexOf(YR_YN + IMAPComCount.ToString(IMAP4NUMSTRING) + " NG", StringComparison.Ordinal) > 0)
+				// Only a "+" continuation carries the challenge; a tagged NO or BAD refuses it.
+				if (!authStr.StartsWith("+", StringComparison.Ordinal))
 				{
 					Imap4LogOut(receive, ref result, stream, client, asciiencode, ref inputStr, ref bytes, ref IMAPComCount, authStr);
 					err = true;
@@ -1554,7 +1556,7 @@ namespace jp
 				getSize = sslStream.Read(bytes, 0, bytes.Length);
 				string authStr = asciiencode.GetString(bytes, 0, getSize);
 
-				if (authStr.IndexOf(YR_YN + IMAPComCount.ToString(IMAP4NUMSTRING) + " NG", StringComparison.Ordinal) >= 0)
+				if (!authStr.StartsWith("+", StringComparison.Ordinal))
 				{
 					Imap4LogOut(receive, ref result, stream, client, asciiencode, ref inputStr, ref bytes, ref IMAPComCount, authStr);
 					err = true;
@@ -1737,7 +1739,7 @@ namespace jp
 									string num = lines[i].Split(' ')[0].Trim();
 									if (!string.IsNullOrEmpty(num))
 									{
-										if (lines[i].IndexOf(deleteUidl, StringComparison.Ordinal) >= 0)
+										if (lines[i].Trim().Split(' ').Length > 1 && lines[i].Trim().Split(' ')[1] == deleteUidl)
 										{
 											sslStream.Write(asciiencode.GetBytes("DELE " + num + YR_YN));
 											bytes = new byte[256];
@@ -2160,10 +2162,15 @@ namespace jp
 				// 引数のstreamが読み込み可能ならば、データを読み込む
 				if (stream.CanRead)
 				{
-					// ネットワーク ストリームから情報を読み込む バッファサイズはarrayにつき、byte型お	バイトとします
-					resSize = stream.Read(resBytes, 0, BUFF_SIZE);
-					// 受信したバイトを文字列に変換
-					recv = ConvertBytesToStr(resBytes, resSize);
+					// A reply longer than the buffer is read on to the end of its line.
+					do
+					{
+						// ネットワーク ストリームから情報を読み込む バッファサイズはarrayにつき、byte型お	バイトとします
+						resSize = stream.Read(resBytes, 0, BUFF_SIZE);
+						// 受信したバイトを文字列に変換
+						recv += ConvertBytesToStr(resBytes, resSize);
+					}
+					while (resSize > 0 && !recv.EndsWith("\n", StringComparison.Ordinal));
 
 					return recv;
 				}
@@ -2307,7 +2314,8 @@ namespace jp
 				}
 				// ループ条件1:データを全て受信しているか
 				// ループ条件2:recvに\r\n0001 ←終端部分が含まれたら終了
-				while (stream.DataAvailable || recv.IndexOf(YR_YN + num + " ") < 0);
+				// (the tagged reply may also be the first line, as for an empty mailbox)
+				while (stream.DataAvailable || recv.IndexOf(YR_YN + num + " ") < 0 && !recv.StartsWith(num + " "));
 				return recv;
 			}
 			catch (Exception error)
@@ -2469,6 +2477,11 @@ namespace jp
 						{
 							memory.Write(resBytes, 0, resSize);
 						}
+						else
+						{
+							// The connection closed before the message ended: nothing is kept.
+							return null;
+						}
 					}
 					// ループ条件1:データを全て受信しているか
 					// ループ条件2:データ末尾まで受信しているか
@@ -2479,7 +2492,7 @@ namespace jp
 			}
 			catch (Exception)
 			{
-				return memory.ToArray();
+				return null;
 			}
 		}
 
@@ -2511,6 +2524,11 @@ namespace jp
 						{
 							memory.Write(resBytes, 0, resSize);
 						}
+						else
+						{
+							// The connection closed before the message ended: nothing is kept.
+							return null;
+						}
 					}
 					// ループ条件1:データを全て受信しているか
 					// ループ条件2:num件のデータを全て受信しているか
@@ -2520,7 +2538,7 @@ namespace jp
 			}
 			catch (Exception)
 			{
-				return memory.ToArray();
+				return null;
 			}
 		}
 

@@ -20,7 +20,8 @@ namespace jp.Tests
 
         static string Pop3(string line, string mail)
         {
-            if (line.StartsWith("PASS")) return line == "PASS himitsu" ? "+OK Logged in.\r\n" : "-ERR [AUTH] Authentication failed.\r\n";
+            // longer than one 64-byte read
+            if (line.StartsWith("PASS")) return line == "PASS himitsu" ? "+OK Logged in. Welcome to the mail service of example.jp; have a nice day.\r\n" : "-ERR [AUTH] Authentication failed.\r\n";
             if (line == "STAT") return "+OK 2 300\r\n";
             if (line == "UIDL") return "+OK\r\n1 uid-a\r\n2 uid-b\r\n.\r\n";
             if (line.StartsWith("RETR")) return "+OK\r\n" + (line == "RETR 1" ? mail.Replace("\r\n.", "\r\n..") : MailB) + ".\r\n";
@@ -68,13 +69,28 @@ namespace jp.Tests
             Application.DoEvents();
             Assert.Contains("Subject: 会議のお知らせ", Env.Get<TextBox>(main, "textBox1").Text);
 
-            using (Peer peer = new Peer(PopGreeting, l => Pop3(l, MailA)))
+            // USER and PASS with a greeting that has no APOP timestamp
+            using (Peer peer = new Peer("+OK Dovecot ready.\r\n", l => Pop3(l, MailA)))
             {
                 SettingInfo.Pop3Port = peer.Port;
-                Receive(main);
+                SettingInfo.Pop3Type = 0;
+                Assert.Empty(Env.Answering(() => Receive(main)));
+                Assert.Equal(new[] { "USER taro", "PASS himitsu", "STAT", "UIDL" }, peer.Lines.Take(4));
                 Assert.DoesNotContain(peer.Lines, l => l.StartsWith("RETR"));
             }
             Assert.Equal(2, list.Items.Count);
+
+            // POP3 over TLS: a message cut by a read timeout is neither kept nor marked as received
+            using (Peer peer = new Peer(PopGreeting, l => l == "UIDL" ? "+OK\r\n1 uid-c\r\n.\r\n"
+                : l == "RETR 1" ? "+OK\r\nSubject: cut\r\n\r\npart of the bo" : Pop3(l, MailA), Peer.Certificate()))
+            {
+                SettingInfo.Pop3Port = peer.Port;
+                SettingInfo.Pop3Type = 2;
+                Receive(main);
+                Assert.Contains("RETR 1", peer.Lines);
+            }
+            Assert.Equal(2, list.Items.Count);
+            Assert.DoesNotContain("uid-c", File.ReadAllText(Path.Combine(Env.Folder, "maillist.txt"), Encoding.Unicode));
             main.Dispose();
         }
 
@@ -96,6 +112,15 @@ namespace jp.Tests
             Assert.Equal("work", items[4]);
             Assert.Equal("7", items[6]);
             Assert.Equal(new[] { "work", "INBOX" }, SettingInfo.Imap4Liist.Cast<string>().Where(f => f.Length > 0));
+
+            // an empty mailbox: the tagged reply to FETCH is the first line
+            using (Peer peer = new Peer("* OK ready.\r\n", l => l.EndsWith("FETCH 1:* (UID RFC822.SIZE)")
+                ? l.Split(' ')[0] + " BAD Error in IMAP command FETCH: Invalid messageset\r\n" : Imap(l, MailA)))
+            {
+                SettingInfo.Pop3Port = peer.Port;
+                Assert.Empty(Env.Answering(() => Receive(main)));
+                Assert.Contains(peer.Lines, l => l.EndsWith(" LOGOUT"));
+            }
             main.Dispose();
         }
 
@@ -120,7 +145,8 @@ namespace jp.Tests
         {
             Env.Reset();
             Label label = new Label();
-            using (Peer peer = new Peer(PopGreeting, l => Pop3(l, MailA)))
+            // "uid-b" is also part of another mail's UIDL
+            using (Peer peer = new Peer(PopGreeting, l => l == "UIDL" ? "+OK\r\n1 uid-bb\r\n2 uid-b\r\n.\r\n" : Pop3(l, MailA)))
             {
                 SettingInfo.Pop3Port = peer.Port;
                 new SocketServer().DeleteMail(label, null, "uid-b");
@@ -165,6 +191,18 @@ namespace jp.Tests
                 new SocketServer().ReceiveMail(label, null);
             }
             Assert.Contains("AUTHENTICATIONFAILED", label.Text);
+            // a server that refuses CRAM-MD5, over IMAP and over TLS
+            foreach (int type in new[] { 4, 6 })
+            {
+                using (Peer peer = new Peer("* OK ready.\r\n", l => l.EndsWith("AUTHENTICATE CRAM-MD5")
+                    ? l.Split(' ')[0] + " NO Unsupported authentication mechanism\r\n" : Imap(l, MailA), type == 6 ? Peer.Certificate() : null))
+                {
+                    SettingInfo.Pop3Port = peer.Port;
+                    SettingInfo.Pop3Type = type;
+                    Env.Answering(() => new SocketServer().ReceiveMail(label, null));
+                }
+                Assert.Equal("Error: 0001 NO Unsupported authentication mechanism\r\n", label.Text);
+            }
             Assert.False(File.Exists(Path.Combine(Env.Folder, "messages", "M1.TXT")));
         }
 
