@@ -145,14 +145,21 @@ namespace jp.Tests
             return wind;
         }
 
-        static void Send(Wind wind, Smtpd smtpd)
+        /// <summary>Presses send in the compose window and returns what the SMTP server took.</summary>
+        static Smtpd Send(Wind wind)
         {
-            Env.Call(wind, "toolStripButton1_Click", null, EventArgs.Empty);
-            for (int i = 0; i < 200 && !smtpd.Done; i++)
+            Smtpd smtpd = new Smtpd();
+            using (Peer peer = new Peer("220 mailhost ESMTP\r\n", smtpd.Answer))
             {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
+                SettingInfo.SmtpPort = peer.Port;
+                Env.Call(wind, "toolStripButton1_Click", null, EventArgs.Empty);
+                for (int i = 0; i < 200 && !smtpd.Done; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
             }
+            return smtpd;
         }
 
         [Fact]
@@ -172,12 +179,7 @@ namespace jp.Tests
             Assert.Contains("添付ファイル", Env.Answering(() => Env.Call(wind, "toolStripButton1_Click", null, EventArgs.Empty)).Single());
             Assert.Empty(wind.OwnedForms);
             Env.Get<ToolStripComboBox>(wind, "toolStripComboBox2").SelectedIndex = 0;
-            Smtpd smtpd = new Smtpd();
-            using (Peer peer = new Peer("220 mailhost ESMTP\r\n", smtpd.Answer))
-            {
-                SettingInfo.SmtpPort = peer.Port;
-                Send(wind, smtpd);
-            }
+            Smtpd smtpd = Send(wind);
             string data = smtpd.Data.ToString();
             Assert.Contains("Content-Type: Multipart/Mixed; boundary=", data);
             Assert.Contains(Encoding.ASCII.GetString(Unicode2Jis.u2Jis("添付します。\r\n", 0)), data);
@@ -209,12 +211,7 @@ namespace jp.Tests
             MailClient main = Env.Main();
             Wind wind = Compose(main, "Taro <taro@example.jp>", "秘密の本文\n");
             Env.Get<ToolStripComboBox>(wind, "toolStripComboBox2").SelectedIndex = 1;
-            Smtpd smtpd = new Smtpd();
-            using (Peer peer = new Peer("220 mailhost ESMTP\r\n", smtpd.Answer))
-            {
-                SettingInfo.SmtpPort = peer.Port;
-                Send(wind, smtpd);
-            }
+            Smtpd smtpd = Send(wind);
             string data = smtpd.Data.ToString();
             string armored = data.Substring(data.IndexOf("-----BEGIN PGP MESSAGE-----"));
             File.WriteAllText(Path.Combine(home, "mail.asc"), armored);
@@ -226,12 +223,7 @@ namespace jp.Tests
             wind = Compose(main, "Taro <taro@example.jp>", "署名の本文\n");
             Env.Get<ToolStripComboBox>(wind, "charsetComboBox1").SelectedIndex = 5;
             Env.Get<ToolStripComboBox>(wind, "toolStripComboBox2").SelectedIndex = 5;
-            smtpd = new Smtpd();
-            using (Peer peer = new Peer("220 mailhost ESMTP\r\n", smtpd.Answer))
-            {
-                SettingInfo.SmtpPort = peer.Port;
-                Send(wind, smtpd);
-            }
+            smtpd = Send(wind);
             Assert.Contains("charset=UTF-8\r\nContent-Transfer-Encoding: 8bit\r\n\r\n署名の本文", Encoding.UTF8.GetString(Env.Latin.GetBytes(smtpd.Data.ToString())));
             main.Dispose();
         }
