@@ -610,13 +610,6 @@ namespace jp
 
                                         filename = jp.mimedec.DecodeBase64Text(ascsfld.GetBytes(filename));
                                     }
-
-                                    var tResult = textString.ToUpper().IndexOf("MULTIPART/");
-
-                                    if (tResult > 0)
-                                    {
-                                        content_type_multiparttenpu = true;
-                                    }
                                 }
 
                                 if (multipart2)
