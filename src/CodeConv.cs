@@ -101,7 +101,6 @@ namespace jp
             return ms.ToArray();
         }
 
-        #region "Part1"
         private static void codekae1()
         {
             jiscount++;
@@ -217,9 +216,7 @@ namespace jp
             	romaji();
             }
         }
-        #endregion
 
-        #region "Part2"
         private static void romaji() 
         {
             while (jiscount < fromLength - 1)
@@ -557,7 +554,6 @@ namespace jp
         {
             shinjis();
         }
-        #endregion
     
     }    
 }
