@@ -16,7 +16,7 @@ namespace jp
         private const int BUFF_SIZE = 64;
         private const string STRING_SUCCESS = "Success: ";
         private const string STRING_ERROR = "Error: ";
-        private const string YR_YN = "\r\n";
+        private const string CRLF = "\r\n";
         private const string MESSAGE_FOLDER = "messages";
         private const string SENT_FOLDER = "sent";
         private const string TEMP_FOLDER = "tmp";
@@ -346,7 +346,7 @@ namespace jp
             string str;
             if (SettingInfo.SmtpType == 4)
             {
-                ssl.Write(enc.GetBytes("HELO " + hostName + YR_YN));
+                ssl.Write(enc.GetBytes("HELO " + hostName + CRLF));
                 getSize = ssl.Read(bytes, 0, bytes.Length);
                 str = enc.GetString(bytes, 0, getSize);
 
@@ -366,7 +366,7 @@ namespace jp
             }
             else if (SettingInfo.SmtpType == 5)
             {
-                ssl.Write(enc.GetBytes("EHLO " + hostName + YR_YN));
+                ssl.Write(enc.GetBytes("EHLO " + hostName + CRLF));
                 str = ReadReplySSL(ssl, enc, bytes);
 
                 if (str.StartsWith("250"))
@@ -385,7 +385,7 @@ namespace jp
             }
             else if (SettingInfo.SmtpType == 6)
             {
-                ssl.Write(enc.GetBytes("EHLO " + hostName + YR_YN));
+                ssl.Write(enc.GetBytes("EHLO " + hostName + CRLF));
                 str = ReadReplySSL(ssl, enc, bytes);
 
                 if (str.StartsWith("250"))
@@ -424,7 +424,7 @@ namespace jp
                 byte[] rawline = Convert.FromBase64String(line);
 
                 string auth_str = this.CramMD5(line.ToString(), user, pass);
-                ssl.Write(enc.GetBytes(auth_str + YR_YN));
+                ssl.Write(enc.GetBytes(auth_str + CRLF));
 
                 getSize = ssl.Read(bytes, 0, bytes.Length);
                 str = enc.GetString(bytes, 0, getSize);
@@ -445,7 +445,7 @@ namespace jp
             }
             else
             {
-                ssl.Write(enc.GetBytes("EHLO " + hostName + YR_YN));
+                ssl.Write(enc.GetBytes("EHLO " + hostName + CRLF));
                 str = ReadReplySSL(ssl, enc, bytes);
 
                 if (str.StartsWith("250"))
@@ -475,7 +475,7 @@ namespace jp
                     , encodeUTF8.GetBytes(pass).Length);
 
                 string auth_str = Convert.ToBase64String(msPlainEnc.ToArray());
-                ssl.Write(enc.GetBytes("AUTH PLAIN " + auth_str + YR_YN));
+                ssl.Write(enc.GetBytes("AUTH PLAIN " + auth_str + CRLF));
 
                 getSize = ssl.Read(bytes, 0, bytes.Length);
                 str = enc.GetString(bytes, 0, getSize);
@@ -552,7 +552,7 @@ namespace jp
 
                 ssl.Write(body);
 
-                string dotcrlf = YR_YN;
+                string dotcrlf = CRLF;
                 dotcrlf += "." + "\r\n";
                 byte[] strbuf = ConvertStrToBytes(dotcrlf);
                 ssl.Write(strbuf);
@@ -685,7 +685,7 @@ namespace jp
             string str;
             if (SettingInfo.SmtpType == 0)
             {
-                WriteStream(stream, "HELO " + hostName + YR_YN);
+                WriteStream(stream, "HELO " + hostName + CRLF);
                 str = ReadStreams(stream);
 
                 if (str.StartsWith("250"))
@@ -704,7 +704,7 @@ namespace jp
             }
             else if (SettingInfo.SmtpType == 1)
             {
-                WriteStream(stream, "EHLO " + hostName + YR_YN);
+                WriteStream(stream, "EHLO " + hostName + CRLF);
                 str = ReadStreams(stream);
 
                 if (str.StartsWith("250"))
@@ -723,7 +723,7 @@ namespace jp
             }
             else if (SettingInfo.SmtpType == 2)
             {
-                WriteStream(stream, "EHLO " + hostName + YR_YN);
+                WriteStream(stream, "EHLO " + hostName + CRLF);
                 str = ReadStreams(stream);
 
                 if (str.StartsWith("250"))
@@ -761,7 +761,7 @@ namespace jp
                 byte[] rawline = Convert.FromBase64String(line);
 
                 string auth_str = this.CramMD5(line.ToString(), user, pass);
-                WriteStream(stream, auth_str + YR_YN);
+                WriteStream(stream, auth_str + CRLF);
 
                 str = ReadStreams(stream);
 
@@ -781,7 +781,7 @@ namespace jp
             }
             else
             {
-                WriteStream(stream, "EHLO " + hostName + YR_YN);
+                WriteStream(stream, "EHLO " + hostName + CRLF);
                 str = ReadStreams(stream);
 
                 if (str.StartsWith("250"))
@@ -810,7 +810,7 @@ namespace jp
                     , encodeUTF8.GetBytes(pass).Length);
 
                 string auth_str = Convert.ToBase64String(msPlainEnc.ToArray());
-                WriteStream(stream, "AUTH PLAIN " + auth_str + YR_YN);
+                WriteStream(stream, "AUTH PLAIN " + auth_str + CRLF);
 
                 str = ReadStreams(stream);
 
@@ -882,7 +882,7 @@ namespace jp
                 makeSendText(rcptTo, cc, boundary, resid, mojicode, pgpType, base64Subject, UnixTime, dts, out tt, out SendMessage);
                 WriteStream(stream, tt);
                 WriteStream(stream, body);
-                string dotcrlf = YR_YN;
+                string dotcrlf = CRLF;
                 dotcrlf += "." + "\r\n";
                 WriteStream(stream, dotcrlf);
                 str = ReadStreams(stream);
@@ -977,7 +977,7 @@ namespace jp
 
             if (string.IsNullOrEmpty(fromName))
             {
-                SendText += "From: " + mailaddress + YR_YN;
+                SendText += "From: " + mailaddress + CRLF;
             }
             else
             {
@@ -986,34 +986,34 @@ namespace jp
                 (fromName, mojicode)) + 
                 "?= <" + mailaddress + ">\r\n";
             }
-            SendText += "To: " + rcptTo + YR_YN;
-            SendText += "Subject: " + base64Subject + YR_YN;
+            SendText += "To: " + rcptTo + CRLF;
+            SendText += "Subject: " + base64Subject + CRLF;
             if (!string.IsNullOrEmpty(cc))
             {
-                SendText += "Cc: " + cc + YR_YN;
+                SendText += "Cc: " + cc + CRLF;
             }
 
             SendText += "Mime-Version: 1.0\r\n";
 
-            SendText += "Date: " + dts + YR_YN;
+            SendText += "Date: " + dts + CRLF;
             SendText += "Message-Id: <" + UnixTime + mailaddress + ">\r\n";
 
             if (resid != null && resid != "")
             {
-                SendText += "References: " + resid + YR_YN;
+                SendText += "References: " + resid + CRLF;
             }
 
             if (string.IsNullOrEmpty(boundary))
             {
-                SendText += "Content-Type: text/plain; charset=" + hmojicode[mojicode] + YR_YN;
+                SendText += "Content-Type: text/plain; charset=" + hmojicode[mojicode] + CRLF;
             }
             else
             {
                 if (pgpType == 2)
                 {
                     SendText += "Content-Type: multipart/encrypted; protocol=\"application/pgp-encrypted\"; boundary=\"" + boundary + "\"\r\n";
-                    SendText += "Encrypted: " + SettingInfo.PGPVersion + YR_YN;
-                    SendText += "X-PGP-Content-Type: text/plain; charset=" + hmojicode[mojicode] + YR_YN;
+                    SendText += "Encrypted: " + SettingInfo.PGPVersion + CRLF;
+                    SendText += "X-PGP-Content-Type: text/plain; charset=" + hmojicode[mojicode] + CRLF;
 
 
                 }
@@ -1038,7 +1038,7 @@ namespace jp
 
             if (!string.IsNullOrEmpty(replyTo))
             {
-                SendText += "Reply-To: " + replyTo + YR_YN;
+                SendText += "Reply-To: " + replyTo + CRLF;
             }
 
             SendText += "X-Mailer: JP\r\n";
@@ -1050,9 +1050,9 @@ namespace jp
             }
             else
             {
-                SendText += "X-PGP-Accept-Version: " + SettingInfo.PGPVersion + YR_YN;
+                SendText += "X-PGP-Accept-Version: " + SettingInfo.PGPVersion + CRLF;
             }
-            SendText += YR_YN;
+            SendText += CRLF;
 
             SendByte = ConvertStrToBytes(SendText);
         }

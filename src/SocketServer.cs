@@ -21,7 +21,7 @@ namespace jp
 		private const int BUFF_SIZE = 64;
 		private const string STRING_SUCCESS = "Success: ";
 		private const string STRING_ERROR = "Error: ";
-		private const string YR_YN = "\r\n";
+		private const string CRLF = "\r\n";
 		private const string MESSAGE_FOLDER = "messages";
 		private const string TEMP_FOLDER = "tmp";
 		private const string MAIL_PREFFIX = "M";
@@ -375,7 +375,7 @@ namespace jp
 					// quitを送信する
 					if (stream.CanWrite)
 					{
-						bytes = asciiencode.GetBytes(QUIT + YR_YN);
+						bytes = asciiencode.GetBytes(QUIT + CRLF);
 						// 切断（QUIT）メッセージを送信
 						stream.Write(bytes, 0, bytes.Length);
 					}
@@ -395,7 +395,7 @@ namespace jp
 				string password = CreateMD5AsStr(result_date.Groups[1].Value + pass);
 				try
 				{
-					WriteStream(stream, "APOP " + user + " " + password + YR_YN);
+					WriteStream(stream, "APOP " + user + " " + password + CRLF);
 				}
 				catch (Exception error)
 				{
@@ -426,7 +426,7 @@ namespace jp
 			{
 				try
 				{
-					WriteStream(stream, "USER " + user + YR_YN);
+					WriteStream(stream, "USER " + user + CRLF);
 				}
 				catch (Exception error)
 				{
@@ -458,7 +458,7 @@ namespace jp
 			{
 				try
 				{
-					WriteStream(stream, "PASS " + pass + YR_YN);
+					WriteStream(stream, "PASS " + pass + CRLF);
 				}
 				catch (Exception error)
 				{
@@ -486,7 +486,7 @@ namespace jp
 						if (stream.CanWrite)
 						{
 							// 切断（QUIT）メッセージをバイト配列に変換
-							bytes = asciiencode.GetBytes(QUIT + YR_YN);
+							bytes = asciiencode.GetBytes(QUIT + CRLF);
 							// 切断（QUIT）メッセージを送信
 							stream.Write(bytes, 0, bytes.Length);
 							// 切断（QUIT）メッセージを受信
@@ -507,7 +507,7 @@ namespace jp
 			{
 				try
 				{
-					WriteStream(stream, "LOGIN " + user + " " + pass + YR_YN);
+					WriteStream(stream, "LOGIN " + user + " " + pass + CRLF);
 				}
 				catch (Exception error)
 				{
@@ -537,7 +537,7 @@ namespace jp
 			{
 				try
 				{
-					WriteStream(stream, "AUTHENTICATE CRAM-MD5" + YR_YN);
+					WriteStream(stream, "AUTHENTICATE CRAM-MD5" + CRLF);
 				}
 				catch (Exception error)
 				{
@@ -567,7 +567,7 @@ namespace jp
 			// STATでメール件数を取得する
 			try
 			{
-				WriteStream(stream, "STAT" + YR_YN);
+				WriteStream(stream, "STAT" + CRLF);
 			}
 			catch (Exception error)
 			{
@@ -585,7 +585,7 @@ namespace jp
 					// UIDL取得
 					try
 					{
-						WriteStream(stream, "UIDL" + YR_YN);
+						WriteStream(stream, "UIDL" + CRLF);
 					}
 					catch (Exception error)
 					{
@@ -610,7 +610,7 @@ namespace jp
 									{
 										if (lines[i].Trim().Split(' ').Length > 1 && lines[i].Trim().Split(' ')[1] == deleteUidl)
 										{
-											WriteStream(stream, "DELE " + num + YR_YN);
+											WriteStream(stream, "DELE " + num + CRLF);
 											inputStr = ReadStream(stream);
 											if (inputStr.StartsWith(PL_OK, StringComparison.Ordinal))
 											{
@@ -625,7 +625,7 @@ namespace jp
 								if (stream.CanWrite)
 								{
 									// 切断（QUIT）メッセージをバイト配列に変換
-									bytes = asciiencode.GetBytes(QUIT + YR_YN);
+									bytes = asciiencode.GetBytes(QUIT + CRLF);
 									// 切断（QUIT）メッセージを送信
 									stream.Write(bytes, 0, bytes.Length);
 									// 切断（QUIT）メッセージを受信
@@ -669,7 +669,7 @@ namespace jp
 										{
 											// 未登録なら全文取得し保存する
 											// 保存処理後、新着メール件数に+1する
-											WriteStream(stream, "RETR " + num + YR_YN);
+											WriteStream(stream, "RETR " + num + CRLF);
 											byte[] data = ReadStreamsByte(stream);
 											if (data != null)
 											{
@@ -705,7 +705,7 @@ namespace jp
 					if (stream.CanWrite)
 					{
 						// 切断（QUIT）メッセージをバイト配列に変換
-						bytes = asciiencode.GetBytes(QUIT + YR_YN);
+						bytes = asciiencode.GetBytes(QUIT + CRLF);
 						// 切断（QUIT）メッセージを送信
 						stream.Write(bytes, 0, bytes.Length);
 						// 切断（QUIT）メッセージを受信
@@ -727,7 +727,7 @@ namespace jp
 				if (stream.CanWrite)
 				{
 					// 切断（QUIT）メッセージをバイト配列に変換
-					bytes = asciiencode.GetBytes(QUIT + YR_YN);
+					bytes = asciiencode.GetBytes(QUIT + CRLF);
 					// 切断（QUIT）メッセージを送信
 					stream.Write(bytes, 0, bytes.Length);
 					// 切断（QUIT）メッセージを受信
@@ -771,7 +771,7 @@ namespace jp
 			if (stream.CanWrite)
 			{
 				// 切断（QUIT）メッセージをバイト配列に変換
-				bytes = asciiencode.GetBytes(QUIT + YR_YN);
+				bytes = asciiencode.GetBytes(QUIT + CRLF);
 				try
 				{
 					// 切断（QUIT）メッセージを送信
@@ -849,7 +849,7 @@ namespace jp
 
 
 			IMAPComCount++;
-			WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " LIST \"\" \"*\"" + YR_YN);
+			WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " LIST \"\" \"*\"" + CRLF);
 
 			//IMAPのリストの取得
 			string folders;
@@ -877,7 +877,7 @@ namespace jp
 			//メール送信
 			if (body != null)
 			{
-				WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " SELECT \"" + SettingInfo.Imap4SentFolder + "\"" + YR_YN);
+				WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " SELECT \"" + SettingInfo.Imap4SentFolder + "\"" + CRLF);
 				inputStr = ReadStreams(stream);
 
 				if (inputStr.IndexOf(IMAPComCount.ToString(IMAP4NUMSTRING) + " OK", StringComparison.Ordinal) >= 0 || inputStr.IndexOf("* OK", StringComparison.Ordinal) >= 0)
@@ -885,7 +885,7 @@ namespace jp
 					IMAPComCount++;
 					try
 					{
-						WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " APPEND \"" + SettingInfo.Imap4SentFolder + "\" (\\Seen) {" + body.Length.ToString() + "}" + YR_YN);
+						WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " APPEND \"" + SettingInfo.Imap4SentFolder + "\" (\\Seen) {" + body.Length.ToString() + "}" + CRLF);
 						inputStr = ReadStreams(stream);
 
 						if (inputStr.StartsWith("+ ready", StringComparison.Ordinal) ||
@@ -893,7 +893,7 @@ namespace jp
 						{
 							//メール本文を挿入
 							WriteStream(stream, body);
-							WriteStream(stream, YR_YN);
+							WriteStream(stream, CRLF);
 							inputStr = ReadStreams(stream);
 						}
 					}
@@ -908,7 +908,7 @@ namespace jp
 				{
 					IMAPComCount++;
 					// 切断（QUIT）メッセージをバイト配列に変換
-					bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN);
+					bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + CRLF);
 					// 切断（QUIT）メッセージを送信
 					stream.Write(bytes, 0, bytes.Length);
 					// 切断（QUIT）メッセージを受信
@@ -919,7 +919,7 @@ namespace jp
 				return;
 			}
 
-			WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " SELECT \"" + folders + "\"" + YR_YN);
+			WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " SELECT \"" + folders + "\"" + CRLF);
 			if (folders == "INBOX")
 			{
 				folders = string.Empty;
@@ -932,7 +932,7 @@ namespace jp
 				IMAPComCount++;
 				try
 				{
-					WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " FETCH 1:* (UID RFC822.SIZE)" + YR_YN);
+					WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " FETCH 1:* (UID RFC822.SIZE)" + CRLF);
 				}
 				catch (Exception error)
 				{
@@ -962,7 +962,7 @@ namespace jp
 										{
 											if (uidNum == deleteUidl)//Delete指定
 											{
-												WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " UID STORE " + deleteUidl + " +FLAGS (\\Deleted)" + YR_YN);
+												WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " UID STORE " + deleteUidl + " +FLAGS (\\Deleted)" + CRLF);
 												inputStr = ReadStreams(stream);
 												if (inputStr.IndexOf(IMAPComCount.ToString(IMAP4NUMSTRING) + " OK", StringComparison.Ordinal) >= 0)
 												{
@@ -979,7 +979,7 @@ namespace jp
 								if (stream.CanWrite)
 								{
 									IMAPComCount++;
-									WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " EXPUNGE" + YR_YN);
+									WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " EXPUNGE" + CRLF);
 									inputStr = ReadStreams(stream);
 									IMAPComCount++;
 									Imap4LogOut(receive, ref result, stream, client, asciiencode, ref inputStr, ref bytes, ref IMAPComCount);
@@ -1029,7 +1029,7 @@ namespace jp
 										{
 											//取り込んでいない場合
 											IMAPComCount++;
-											WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " UID FETCH " + uidNum + " (RFC822)" + YR_YN);
+											WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " UID FETCH " + uidNum + " (RFC822)" + CRLF);
 											byte[] data = ReadStreamsByteImap4(stream, IMAPComCount.ToString(IMAP4NUMSTRING));
 
 											if (data != null)
@@ -1077,7 +1077,7 @@ namespace jp
 				{
 					IMAPComCount++;
 					// 切断（QUIT）メッセージをバイト配列に変換
-					bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN);
+					bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + CRLF);
 					// 切断（QUIT）メッセージを送信
 					stream.Write(bytes, 0, bytes.Length);
 					// 切断（QUIT）メッセージを受信
@@ -1100,7 +1100,7 @@ namespace jp
 			// USERとPASSを送信し正常に受理されたかどうかを確認する
 			if (SettingInfo.Pop3Type == 3)//LOGIN
 			{
-				WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGIN " + user + " " + pass + YR_YN);
+				WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGIN " + user + " " + pass + CRLF);
 				// Passwordを送信し正常に受理されたかどうかを確認する
 
 				inputStr = ReadStreams(stream);
@@ -1116,7 +1116,7 @@ namespace jp
 			}
 			else
 			{
-				WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " AUTHENTICATE CRAM-MD5" + YR_YN);
+				WriteStream(stream, IMAPComCount.ToString(IMAP4NUMSTRING) + " AUTHENTICATE CRAM-MD5" + CRLF);
 				// Passwordを送信し正常に受理されたかどうかを確認する
 				string authStr = ReadStreams(stream);
 				// Only a "+" continuation carries the challenge; a tagged NO or BAD refuses it.
@@ -1134,7 +1134,7 @@ namespace jp
 
 					string tempstr = CramMD5(from, user, pass);
 
-					WriteStream(stream, tempstr + YR_YN);
+					WriteStream(stream, tempstr + CRLF);
 					string authResult = ReadStreams(stream);
 					if (authResult.IndexOf(IMAPComCount.ToString(IMAP4NUMSTRING) + " OK", StringComparison.Ordinal) >= 0)
 					{
@@ -1165,7 +1165,7 @@ namespace jp
 			if (stream.CanWrite)
 			{
 				IMAPComCount++;
-				bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN);
+				bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + CRLF);
 				stream.Write(bytes, 0, bytes.Length);
 				inputStr = string.Empty;
 				inputStr = ReadStreams(stream);
@@ -1180,7 +1180,7 @@ namespace jp
 			if (stream.CanWrite)
 			{
 				IMAPComCount++;
-				bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN);
+				bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + CRLF);
 				stream.Write(bytes, 0, bytes.Length);
 				inputStr = string.Empty;
 				inputStr = ReadStreams(stream);
@@ -1196,7 +1196,7 @@ namespace jp
 			if (stream.CanWrite)
 			{
 				IMAPComCount++;
-				bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN);
+				bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + CRLF);
 				stream.Write(bytes, 0, bytes.Length);
 				inputStr = string.Empty;
 				inputStr = ReadStreams(nstream);
@@ -1272,7 +1272,7 @@ namespace jp
 				return;
 			}
 			IMAPComCount++;
-			sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LIST \"\" \"*\"" + YR_YN));
+			sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LIST \"\" \"*\"" + CRLF));
 			System.Threading.Thread.Sleep(1000);
 
 			//IMAPのリストの取得
@@ -1300,7 +1300,7 @@ namespace jp
 			//メール送信
 			if (body != null)
 			{
-				sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " SELECT \"" + SettingInfo.Imap4SentFolder + "\"" + YR_YN));
+				sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " SELECT \"" + SettingInfo.Imap4SentFolder + "\"" + CRLF));
 				inputStr = ReadStreamsSSL(sslStream, nstream);
 
 				if (inputStr.IndexOf(IMAPComCount.ToString(IMAP4NUMSTRING) + " OK", StringComparison.Ordinal) >= 0 || inputStr.IndexOf("* OK", StringComparison.Ordinal) >= 0)
@@ -1308,7 +1308,7 @@ namespace jp
 					IMAPComCount++;
 					try
 					{
-						sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " APPEND \"" + SettingInfo.Imap4SentFolder + "\" (\\Seen) {" + body.Length.ToString() + "}" + YR_YN));
+						sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " APPEND \"" + SettingInfo.Imap4SentFolder + "\" (\\Seen) {" + body.Length.ToString() + "}" + CRLF));
 						inputStr = ReadStreamsSSL(sslStream, nstream);
 
 						if (inputStr.StartsWith("+ ready", StringComparison.Ordinal) ||
@@ -1316,7 +1316,7 @@ namespace jp
 						{
 							//メール本文を挿入
 							sslStream.Write(body);
-							sslStream.Write(asciiencode.GetBytes(YR_YN));
+							sslStream.Write(asciiencode.GetBytes(CRLF));
 							inputStr = ReadStreamsSSL(sslStream, nstream);
 						}
 					}
@@ -1331,7 +1331,7 @@ namespace jp
 				{
 					IMAPComCount++;
 					// 切断（QUIT）メッセージをバイト配列に変換
-					bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN);
+					bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + CRLF);
 					// 切断（QUIT）メッセージを送信
 					sslStream.Write(bytes, 0, bytes.Length);
 					// 切断（QUIT）メッセージを受信
@@ -1342,7 +1342,7 @@ namespace jp
 				return;
 			}
 
-			sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " SELECT \"" + folders + "\"" + YR_YN));
+			sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " SELECT \"" + folders + "\"" + CRLF));
 			if (folders == "INBOX")
 			{
 				folders = string.Empty;
@@ -1355,7 +1355,7 @@ namespace jp
 				IMAPComCount++;
 				try
 				{
-					sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " FETCH 1:* (UID RFC822.SIZE)" + YR_YN));
+					sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " FETCH 1:* (UID RFC822.SIZE)" + CRLF));
 				}
 				catch (Exception error)
 				{
@@ -1387,7 +1387,7 @@ namespace jp
 										{
 											if (uidNum == deleteUidl)//Delete指定
 											{
-												sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " UID STORE " + deleteUidl + " +FLAGS (\\Deleted)" + YR_YN));
+												sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " UID STORE " + deleteUidl + " +FLAGS (\\Deleted)" + CRLF));
 												bytes = new byte[256];
 
 												inputStr = ReadStreamsSSL(sslStream, nstream);
@@ -1406,10 +1406,10 @@ namespace jp
 								if (nstream.CanWrite)
 								{
 									IMAPComCount++;
-									sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " EXPUNGE" + YR_YN));
+									sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " EXPUNGE" + CRLF));
 									inputStr = ReadStreamsSSL(sslStream, nstream);
 									IMAPComCount++;
-									sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN));
+									sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + CRLF));
 									inputStr = ReadStreamsSSL(sslStream, nstream);
 									client.Close();
 								}
@@ -1461,7 +1461,7 @@ namespace jp
 											//取り込んでいない場合
 											IMAPComCount++;
 											string mailSize = lines[i].Split(' ')[6].Trim().Trim(')');
-											sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " UID FETCH " + uidNum + " (RFC822)" + YR_YN));
+											sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " UID FETCH " + uidNum + " (RFC822)" + CRLF));
 
 											byte[] data = ReadStreamsByteImap4SSL(sslStream, nstream, IMAPComCount.ToString(IMAP4NUMSTRING));
 
@@ -1509,7 +1509,7 @@ namespace jp
 				{
 					IMAPComCount++;
 					// 切断（QUIT）メッセージをバイト配列に変換
-					bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + YR_YN);
+					bytes = asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGOUT" + CRLF);
 					// 切断（QUIT）メッセージを送信
 					sslStream.Write(bytes, 0, bytes.Length);
 					// 切断（QUIT）メッセージを受信
@@ -1532,7 +1532,7 @@ namespace jp
 			// USERとPASSを送信し正常に受理されたかどうかを確認する
 			if (SettingInfo.Pop3Type == 5)//LOGIN
 			{
-				sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGIN " + user + " " + pass + YR_YN));
+				sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " LOGIN " + user + " " + pass + CRLF));
 				// Passwordを送信し正常に受理されたかどうかを確認する
 				bytes = new byte[256];
 				getSize = sslStream.Read(bytes, 0, bytes.Length);
@@ -1550,7 +1550,7 @@ namespace jp
 			}
 			else
 			{
-				sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " AUTHENTICATE CRAM-MD5" + YR_YN));
+				sslStream.Write(asciiencode.GetBytes(IMAPComCount.ToString(IMAP4NUMSTRING) + " AUTHENTICATE CRAM-MD5" + CRLF));
 				// Passwordを送信し正常に受理されたかどうかを確認する
 				bytes = new byte[256];
 				getSize = sslStream.Read(bytes, 0, bytes.Length);
@@ -1570,7 +1570,7 @@ namespace jp
 
 					string tempstr = CramMD5(from, user, pass);
 
-					sslStream.Write(asciiencode.GetBytes(tempstr + YR_YN));
+					sslStream.Write(asciiencode.GetBytes(tempstr + CRLF));
 					// Passwordを送信し正常に受理されたかどうかを確認する
 					bytes = new byte[256];
 					getSize = sslStream.Read(bytes, 0, bytes.Length);
@@ -1650,11 +1650,11 @@ namespace jp
 			{
 				getSize = sslStream.Read(bytes, 0, bytes.Length);
 				res = asciiencode.GetString(bytes, 0, getSize);
-				sslStream.Write(asciiencode.GetBytes("USER " + user + YR_YN));
+				sslStream.Write(asciiencode.GetBytes("USER " + user + CRLF));
 				bytes = new byte[256];
 				getSize = sslStream.Read(bytes, 0, bytes.Length);
 				res = asciiencode.GetString(bytes, 0, getSize);
-				sslStream.Write(asciiencode.GetBytes("PASS " + pass + YR_YN));
+				sslStream.Write(asciiencode.GetBytes("PASS " + pass + CRLF));
 				bytes = new byte[256];
 				getSize = sslStream.Read(bytes, 0, bytes.Length);
 				res = asciiencode.GetString(bytes, 0, getSize);
@@ -1677,7 +1677,7 @@ namespace jp
 
 			try
 			{
-				sslStream.Write(asciiencode.GetBytes("STAT" + YR_YN));
+				sslStream.Write(asciiencode.GetBytes("STAT" + CRLF));
 				bytes = new byte[256];
 				getSize = sslStream.Read(bytes, 0, bytes.Length);
 				res = asciiencode.GetString(bytes, 0, getSize);
@@ -1716,7 +1716,7 @@ namespace jp
 					try
 					{
 						// UIDL取得
-						sslStream.Write(asciiencode.GetBytes("UIDL" + YR_YN));
+						sslStream.Write(asciiencode.GetBytes("UIDL" + CRLF));
 						bytes = new byte[256];
 						res = asciiencode.GetString(ReadStreamsByteSSL(sslStream, nstream));
 					}
@@ -1741,7 +1741,7 @@ namespace jp
 									{
 										if (lines[i].Trim().Split(' ').Length > 1 && lines[i].Trim().Split(' ')[1] == deleteUidl)
 										{
-											sslStream.Write(asciiencode.GetBytes("DELE " + num + YR_YN));
+											sslStream.Write(asciiencode.GetBytes("DELE " + num + CRLF));
 											bytes = new byte[256];
 											getSize = sslStream.Read(bytes, 0, bytes.Length);
 											res = asciiencode.GetString(bytes, 0, getSize);
@@ -1792,7 +1792,7 @@ namespace jp
 										// 未受信メールなら取得する
 										try
 										{
-											sslStream.Write(asciiencode.GetBytes("RETR " + num + YR_YN));
+											sslStream.Write(asciiencode.GetBytes("RETR " + num + CRLF));
 											bytes = new byte[256];
 											byte[] data = ReadStreamsByteSSL(sslStream, nstream);
 											if (data != null)
@@ -1853,7 +1853,7 @@ namespace jp
 			{
 				if (sslStream.CanWrite)
 				{
-					sslStream.Write(asciiencode.GetBytes("QUIT" + YR_YN));
+					sslStream.Write(asciiencode.GetBytes("QUIT" + CRLF));
 					if (sslStream.CanRead)
 					{
 						bytes = new byte[256];
@@ -2315,7 +2315,7 @@ namespace jp
 				// ループ条件1:データを全て受信しているか
 				// ループ条件2:recvに\r\n0001 ←終端部分が含まれたら終了
 				// (the tagged reply may also be the first line, as for an empty mailbox)
-				while (stream.DataAvailable || recv.IndexOf(YR_YN + num + " ") < 0 && !recv.StartsWith(num + " "));
+				while (stream.DataAvailable || recv.IndexOf(CRLF + num + " ") < 0 && !recv.StartsWith(num + " "));
 				return recv;
 			}
 			catch (Exception error)
@@ -2355,7 +2355,7 @@ namespace jp
 					}
 					// ループ条件1:データを全て受信しているか
 					// ループ条件2:データ末尾まで受信しているか
-					while (stream.DataAvailable || ascii.GetString(memory.ToArray()).IndexOf(YR_YN + "." + YR_YN, StringComparison.Ordinal) < 0);
+					while (stream.DataAvailable || ascii.GetString(memory.ToArray()).IndexOf(CRLF + "." + CRLF, StringComparison.Ordinal) < 0);
 				}
 				// 受信したデータを返す
 				return memory.ToArray();
@@ -2398,7 +2398,7 @@ namespace jp
 					}
 					// ループ条件1:データを全て受信しているか
 					// ループ条件2:num件のデータを全て受信しているか
-					while (stream.DataAvailable || ascii.GetString(memory.ToArray()).IndexOf(YR_YN + num + " ", StringComparison.Ordinal) < 0);
+					while (stream.DataAvailable || ascii.GetString(memory.ToArray()).IndexOf(CRLF + num + " ", StringComparison.Ordinal) < 0);
 				}
 				return memory.ToArray();
 			}
@@ -2440,7 +2440,7 @@ namespace jp
 					}
 					// ループ条件1:データを全て受信しているか
 					// ループ条件2:num件のデータを全て受信しているか
-					while (nstream.DataAvailable || ascii.GetString(memory.ToArray()).IndexOf(YR_YN + num + " ") < 0 && !ascii.GetString(memory.ToArray()).StartsWith(num + " "));
+					while (nstream.DataAvailable || ascii.GetString(memory.ToArray()).IndexOf(CRLF + num + " ") < 0 && !ascii.GetString(memory.ToArray()).StartsWith(num + " "));
 				}
 				return recv;
 			}
@@ -2485,7 +2485,7 @@ namespace jp
 					}
 					// ループ条件1:データを全て受信しているか
 					// ループ条件2:データ末尾まで受信しているか
-					while (nstream.DataAvailable || ascii.GetString(memory.ToArray()).IndexOf(YR_YN + "." + YR_YN, StringComparison.Ordinal) < 0);
+					while (nstream.DataAvailable || ascii.GetString(memory.ToArray()).IndexOf(CRLF + "." + CRLF, StringComparison.Ordinal) < 0);
 				}
 				// 受信したデータを返す
 				return memory.ToArray();
@@ -2532,7 +2532,7 @@ namespace jp
 					}
 					// ループ条件1:データを全て受信しているか
 					// ループ条件2:num件のデータを全て受信しているか
-					while (nstream.DataAvailable || ascii.GetString(memory.ToArray()).IndexOf(YR_YN + num + " ", StringComparison.Ordinal) < 0);
+					while (nstream.DataAvailable || ascii.GetString(memory.ToArray()).IndexOf(CRLF + num + " ", StringComparison.Ordinal) < 0);
 				}
 				return memory.ToArray();
 			}
