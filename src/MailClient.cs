@@ -21,7 +21,7 @@ namespace jp
         private const string SENT_FILE = "sentlist.txt";
 
         internal string PROGRAM_FOLDER = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-        private readonly char YY = Path.DirectorySeparatorChar;
+        private readonly char SEPARATOR = Path.DirectorySeparatorChar;
 
         private System.Windows.Forms.ToolStrip toolStrip1;
         private System.Windows.Forms.ToolStripButton 受信ToolStripButton;
@@ -54,8 +54,8 @@ namespace jp
         {
             // sentlist.txt and jp.htm are used relative to the working folder.
             Directory.SetCurrentDirectory(PROGRAM_FOLDER);
-            Directory.CreateDirectory(PROGRAM_FOLDER + YY + MESSAGE_FOLDER + YY + SENT_FOLDER);
-            Directory.CreateDirectory(PROGRAM_FOLDER + YY + TEMP_FOLDER);
+            Directory.CreateDirectory(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + SENT_FOLDER);
+            Directory.CreateDirectory(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER);
             SettingInfo.LoadSette();
             SetReceiveStatus();
             folderComboBox.SelectedIndex = 0;
@@ -83,7 +83,7 @@ namespace jp
 
         private string ListFile()
         {
-            return PROGRAM_FOLDER + YY + (folderComboBox.SelectedIndex == 1 ? SENT_FILE : ICHIRAN_FILE);
+            return PROGRAM_FOLDER + SEPARATOR + (folderComboBox.SelectedIndex == 1 ? SENT_FILE : ICHIRAN_FILE);
         }
 
         private void ShowList()
@@ -118,7 +118,7 @@ namespace jp
         /// </summary>
         private string SubDir(string[] items)
         {
-            return items[4].Length == 0 || items[4][items[4].Length - 1] == YY ? items[4] : items[4] + YY;
+            return items[4].Length == 0 || items[4][items[4].Length - 1] == SEPARATOR ? items[4] : items[4] + SEPARATOR;
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace jp
         private string ReadMail(string[] items, out string header)
         {
             header = string.Empty;
-            string file = PROGRAM_FOLDER + YY + MESSAGE_FOLDER + YY + SubDir(items) + MAIL_PREFFIX + items[0] + MAIL_SUFFIX;
+            string file = PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + SubDir(items) + MAIL_PREFFIX + items[0] + MAIL_SUFFIX;
             if (!File.Exists(file))
             {
                 return string.Empty;

@@ -70,7 +70,7 @@ namespace jp
 
         private static string fileName = "sette.xml";
         private static string PROGRAM_FOLDER = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-        private static Char YY = Path.DirectorySeparatorChar;
+        private static Char SEPARATOR = Path.DirectorySeparatorChar;
 
         public static void SaveSette()
         {
@@ -165,7 +165,7 @@ namespace jp
             setting.teke = teke;
 
             XmlSerializer serializer = new XmlSerializer(typeof(Setting));
-            using (FileStream fs = new FileStream(PROGRAM_FOLDER + YY + fileName, FileMode.Create))
+            using (FileStream fs = new FileStream(PROGRAM_FOLDER + SEPARATOR + fileName, FileMode.Create))
             {
                 serializer.Serialize(fs, setting);
             }
@@ -174,13 +174,13 @@ namespace jp
 
         public static void LoadSette()
         {
-            if (!File.Exists(PROGRAM_FOLDER + YY + fileName))
+            if (!File.Exists(PROGRAM_FOLDER + SEPARATOR + fileName))
             {
                 return;
             }
             Setting setting;
             XmlSerializer serializer = new XmlSerializer(typeof(Setting));
-            using (FileStream fs = new FileStream(PROGRAM_FOLDER + YY + fileName, FileMode.Open))
+            using (FileStream fs = new FileStream(PROGRAM_FOLDER + SEPARATOR + fileName, FileMode.Open))
             {
                 setting = (Setting)serializer.Deserialize(fs);
             }

@@ -37,7 +37,7 @@ namespace jp
         private string subject;
         private string rcptto;
 
-        private readonly char YY = Path.DirectorySeparatorChar;
+        private readonly char SEPARATOR = Path.DirectorySeparatorChar;
         private string[] hmojicode = new string[] { "iso-2022-jp", "iso-2022-jp-3", "iso-2022-jp-2004", "Shift_JIS-2004", "UTF-7", "UTF-8" };
         private string[] emojicode = new string[] { "ISO-2022-JP", "ISO-2022-JP-3", "ISO-2022-JP-2004", "Shift_JIS-2004", "UTF-7", "UTF-8" };
 
@@ -570,7 +570,7 @@ namespace jp
                 SettingInfo.mailssosu++;
                 //ローカルへ保存
                 using (FileStream fs = new FileStream
-                    (PROGRAM_FOLDER + YY + MESSAGE_FOLDER + YY + SENT_FOLDER + YY + MAIL_PREFFIX + SettingInfo.mailssosu + MAIL_SUFFIX
+                    (PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + SENT_FOLDER + SEPARATOR + MAIL_PREFFIX + SettingInfo.mailssosu + MAIL_SUFFIX
                     , FileMode.Create, FileAccess.Write))
                 {
                     fs.Write(SendMessage, 0, SendMessage.Length);
@@ -591,7 +591,7 @@ namespace jp
                 + subject + "\t"
                 + rcptTo + "\t"
                 + now.ToString("yyyy/MM/dd HH:mm:ss") + "\t"
-                + "sent" + YY + "\t"
+                + "sent" + SEPARATOR + "\t"
                 + "<" + UnixTime + "@"
                 + hostName + ">\t\t"
                 + (SendMessage.Length + body.Length).ToString() + "\t"
@@ -900,7 +900,7 @@ namespace jp
                 SettingInfo.mailssosu++;
                 //ローカルへ保存
                 using (FileStream fs = new FileStream
-                    (PROGRAM_FOLDER + YY + MESSAGE_FOLDER + YY + SENT_FOLDER + YY + MAIL_PREFFIX + SettingInfo.mailssosu + MAIL_SUFFIX
+                    (PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + SENT_FOLDER + SEPARATOR + MAIL_PREFFIX + SettingInfo.mailssosu + MAIL_SUFFIX
                     , FileMode.Create, FileAccess.Write))
                 {
                     fs.Write(SendMessage, 0, SendMessage.Length);
@@ -914,7 +914,7 @@ namespace jp
                     + this.subject + "\t"
                     + this.rcptto + "\t"
                     + now.ToString("yyyy/MM/dd HH:mm:ss") + "\t"
-                    + "sent" + YY + "\t"
+                    + "sent" + SEPARATOR + "\t"
                     + "<" + UnixTime + "@"
                     + hostName + ">\t\t"
                     + (SendMessage.Length + body.Length).ToString() + "\t"

@@ -32,7 +32,7 @@ namespace jp
 		private const string ERROR = "エラー：";
 		private const string PL_OK = "+OK";
 
-		private readonly char YY = Path.DirectorySeparatorChar;
+		private readonly char SEPARATOR = Path.DirectorySeparatorChar;
 
 		internal string PROGRAM_FOLDER;
 		private bool isStatus;
@@ -266,15 +266,15 @@ namespace jp
 
 		private void ConnectToServer(object receive, object progress, int port, string hostName, string user, string pass, string deleteUidl, ref int result)
 		{
-			if (!File.Exists(PROGRAM_FOLDER + YY + ICHIRAN_FILE))
+			if (!File.Exists(PROGRAM_FOLDER + SEPARATOR + ICHIRAN_FILE))
 			{
-				File.Create(PROGRAM_FOLDER + YY + ICHIRAN_FILE).Close();
+				File.Create(PROGRAM_FOLDER + SEPARATOR + ICHIRAN_FILE).Close();
 			}
 			ArrayList uidlArray = new ArrayList();
 			ArrayList imap4FolderArray = new ArrayList();
 			if (deleteUidl == null)
 			{
-				using (StreamReader sr = new StreamReader(PROGRAM_FOLDER + YY + ICHIRAN_FILE, Encoding.GetEncoding("UTF-16")))
+				using (StreamReader sr = new StreamReader(PROGRAM_FOLDER + SEPARATOR + ICHIRAN_FILE, Encoding.GetEncoding("UTF-16")))
 				{
 					string line;
 					if (SettingInfo.Pop3Type < 3)//POP3
@@ -1890,10 +1890,10 @@ namespace jp
 			}
 			else
 			{
-				lastFolder = SettingInfo.Imap4FolderLocal + YY;
-				if (!Directory.Exists(PROGRAM_FOLDER + YY + MESSAGE_FOLDER + YY + lastFolder))
+				lastFolder = SettingInfo.Imap4FolderLocal + SEPARATOR;
+				if (!Directory.Exists(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + lastFolder))
 				{
-					Directory.CreateDirectory(PROGRAM_FOLDER + YY + MESSAGE_FOLDER + YY + lastFolder);
+					Directory.CreateDirectory(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + lastFolder);
 				}
 			}
 
@@ -1902,7 +1902,7 @@ namespace jp
 				SettingInfo.mailsosu++;
 				try
 				{
-					maildata = File.ReadAllBytes(PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + MAIL_PREFFIX + mailFileNum.ToString() + MAIL_SUFFIX);
+					maildata = File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + mailFileNum.ToString() + MAIL_SUFFIX);
 				}
 				catch (Exception)
 				{
@@ -2115,7 +2115,7 @@ namespace jp
 				}
 
 				//メールを分割したファイルを今度は、該当のフォルダに保存し直す
-				File.Copy(PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + MAIL_PREFFIX + mailFileNum.ToString() + MAIL_SUFFIX, PROGRAM_FOLDER + YY + MESSAGE_FOLDER + YY + lastFolder + MAIL_PREFFIX + SettingInfo.mailsosu.ToString() + MAIL_SUFFIX, true);
+				File.Copy(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + mailFileNum.ToString() + MAIL_SUFFIX, PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + lastFolder + MAIL_PREFFIX + SettingInfo.mailsosu.ToString() + MAIL_SUFFIX, true);
 
 				//メールアドレスの一覧を作成する
 				sb.AppendLine(SettingInfo.mailsosu.ToString() + '\t' + fixString(mailSubjectstr) + '\t' + fixString(mailFromstr) + '\t' + fixString(mailDate) + '\t' + targetFolder + '\t' + fixString(mailMessageID) + '\t' + fixString(myMessageID) + '\t' + maildata.Length.ToString() + '\t' + fixString(sfield));
@@ -2124,7 +2124,7 @@ namespace jp
 			SettingInfo.SaveSette();
 
 			// ファイルを開く
-			using (StreamWriter sw = new StreamWriter(PROGRAM_FOLDER + YY + ICHIRAN_FILE, true, Encoding.Unicode))
+			using (StreamWriter sw = new StreamWriter(PROGRAM_FOLDER + SEPARATOR + ICHIRAN_FILE, true, Encoding.Unicode))
 			{
 				sw.Write(sb.ToString());
 			}
@@ -2742,11 +2742,11 @@ namespace jp
 					flg = false;
 					continue;
 				}
-				File.WriteAllBytes(PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, memory.ToArray());
+				File.WriteAllBytes(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, memory.ToArray());
 			}
 			else
 			{
-				File.WriteAllBytes(TEMP_FOLDER + YY + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, maildata);
+				File.WriteAllBytes(TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, maildata);
 			}
 			return;
 		}
@@ -2814,11 +2814,11 @@ namespace jp
 					}
 					continue;
 				}
-				File.WriteAllBytes(PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, memory.ToArray());
+				File.WriteAllBytes(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, memory.ToArray());
 			}
 			else
 			{
-				File.WriteAllBytes(TEMP_FOLDER + YY + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, maildata);
+				File.WriteAllBytes(TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, maildata);
 			}
 		}
 

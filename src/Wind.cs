@@ -24,7 +24,7 @@ namespace jp
         private string resid;
         private string bodyShoki = string.Empty;
         internal MailClient mainForm;
-        private readonly char YY = Path.DirectorySeparatorChar;
+        private readonly char SEPARATOR = Path.DirectorySeparatorChar;
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.MenuStrip menuStrip1;
@@ -182,9 +182,9 @@ namespace jp
 
             // 変換用一時ファイルがあったら削除しておく
             string filename = "henkuri.tmp";
-            if (File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename))
+            if (File.Exists(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename))
             {
-                File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename);
+                File.Delete(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename);
             }
 
             // 本文を一次ファイルへ
@@ -192,7 +192,7 @@ namespace jp
             // The RichTextBox uses bare LF, and mail needs CRLF. This temp file is the input file
             // for every PGP mode.
             byte[] tmpb = Unicode2Jis.u2Jis(richTextBox1.Text.Replace("\n", "\r\n"), charset);
-            File.WriteAllBytes(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + TEMP_MAIL, tmpb);
+            File.WriteAllBytes(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + TEMP_MAIL, tmpb);
 
             // Modes 1 and 2 run the same encryption and differ only in how the output is wrapped.
             if (toolStripComboBox2.SelectedIndex == 1 || toolStripComboBox2.SelectedIndex == 2)
@@ -203,9 +203,9 @@ namespace jp
                 // A leftover .asc file from an earlier run is deleted first. Success is judged
                 // only by whether this file exists afterwards, so a stale copy would hide a failed
                 // run.
-                if (File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
+                if (File.Exists(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1))
                 {
-                    File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1);
+                    File.Delete(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1);
                 }
                 // The recipient key is taken from the To field only. Cc and Bcc recipients get no
                 // key of their own.
@@ -219,12 +219,12 @@ namespace jp
                     // GnuPG is given no -o here. With -a it writes mail.tmp.asc next to the input
                     // by default, which is the file checked for below.
                     arg = "\"" + SettingInfo.PgpKeyName + "\" -a -r " + QuoteArgument(mailAddress)
-                        + " -e \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + "mail.tmp\"";
+                        + " -e \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
                 }
                 else
                 {
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" +batchmode -o \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY
-                         + filename1 + "\" -eat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY
+                    arg = "\"" + SettingInfo.PgpKeyName + "\" +batchmode -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
+                         + filename1 + "\" -eat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
                          + "mail.tmp\" " + QuoteArgument(mailAddress);
                 }
                 System.Diagnostics.Process proc = new System.Diagnostics.Process();
@@ -242,18 +242,18 @@ namespace jp
                 proc.WaitForExit();
                 proc.Dispose();
                 // The plain body is not left behind once it is encrypted.
-                File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + TEMP_MAIL);
+                File.Delete(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + TEMP_MAIL);
 
                 // The exit code is not read. A missing output file is the only failure signal, and
                 // the tool's stderr is shown to the user.
-                if (!File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
+                if (!File.Exists(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1))
                 {
                     MessageBox.Show(ERR_PGP_MES + gpgError, "失敗",
                                     MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return;
                 }
 
-                byte[] input = File.ReadAllBytes(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1);
+                byte[] input = File.ReadAllBytes(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1);
 
                 // Mode 1 sends the armored block as the plain body, and the empty boundary means
                 // no multipart.
@@ -306,9 +306,9 @@ namespace jp
                 //署名＋公開鍵
                 // 作業用一時ファイルがあったら削除しておく
                 string filename1 = "mail.tmp.asc";
-                if (File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
+                if (File.Exists(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1))
                 {
-                    File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1);
+                    File.Delete(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1);
                 }
                 string mailAddress = getMailAddress();
 
@@ -318,7 +318,7 @@ namespace jp
                 if (SettingInfo.PGPVersion.IndexOf("GPG") >= 0)
                 {
                     arg = "\"" + SettingInfo.PgpKeyName + "\" -sea -r " + QuoteArgument(mailAddress)
-                        + " \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + "mail.tmp\"";
+                        + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
                 }
                 else
                 {
@@ -327,13 +327,13 @@ namespace jp
                      if (ps.ShowDialog(this) != DialogResult.OK)
                      {
                         ps.Dispose();
-                        File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + TEMP_MAIL);
+                        File.Delete(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + TEMP_MAIL);
                         return;
                         }
                     string pass = ps.textBox1.Text;
                     ps.Dispose();
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -o \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1
-                        + "\" -seat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY
+                    arg = "\"" + SettingInfo.PgpKeyName + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
+                        + "\" -seat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
                         + "mail.tmp\" " + QuoteArgument(mailAddress) + " -z " + QuoteArgument(pass);
                 }
                 System.Diagnostics.Process proc = new System.Diagnostics.Process();
@@ -347,8 +347,8 @@ namespace jp
                 string gpgError = feedback.ReadToEnd();
                 proc.WaitForExit();
                 proc.Dispose();
-                File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + TEMP_MAIL);
-                if (!File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
+                File.Delete(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + TEMP_MAIL);
+                if (!File.Exists(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1))
                 {
                     MessageBox.Show(ERR_PGP_MES + gpgError, "失敗",
                                     MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -359,7 +359,7 @@ namespace jp
                 //(base64列挙)
                 //-----END PGP MESSAGE-----
 
-                byte[] input = File.ReadAllBytes(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1);
+                byte[] input = File.ReadAllBytes(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1);
 
                 sending.setBody(input);
                 sending.setBoundary("");
@@ -370,9 +370,9 @@ namespace jp
                 //署名
                 // 作業用一時ファイルがあったら削除しておく
                 string filename1 = "mail.tmp.asc";
-                if (File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
+                if (File.Exists(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1))
                 {
-                    File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1);
+                    File.Delete(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1);
                 }
 
                 string arg;
@@ -381,7 +381,7 @@ namespace jp
                     // --clearsign keeps the text readable and writes mail.tmp.asc by default. The
                     // signing key is chosen by the sender's own address.
                     arg = "\"" + SettingInfo.PgpKeyName + "\" -u " + QuoteArgument(SettingInfo.MailAddress) + " --clearsign"
-                        + " \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + "mail.tmp\"";
+                        + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
                 }
                 else
                 {
@@ -394,8 +394,8 @@ namespace jp
                     string pass = ps.textBox1.Text;
                     ps.Dispose();
 
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -o \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1
-                            + "\" -sta +clearsig=on \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY
+                    arg = "\"" + SettingInfo.PgpKeyName + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
+                            + "\" -sta +clearsig=on \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
                             + "mail.tmp\" " + QuoteArgument(SettingInfo.MailAddress) + " -z " + QuoteArgument(pass);
                 }
                 System.Diagnostics.Process proc = new System.Diagnostics.Process();
@@ -410,7 +410,7 @@ namespace jp
                 string gpgError = feedback.ReadToEnd();
                 proc.WaitForExit();
                 proc.Dispose();
-                if (!File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
+                if (!File.Exists(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1))
                 {
                     MessageBox.Show(ERR_PGP_MES + gpgError, "失敗",
                                     MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -424,7 +424,7 @@ namespace jp
                 //-----END PGP SIGNATURE-----
 
 
-                byte[] input = File.ReadAllBytes(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1);
+                byte[] input = File.ReadAllBytes(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1);
 
                 sending.setBody(input);
                 sending.setBoundary("");
@@ -435,9 +435,9 @@ namespace jp
                 //署名
                 // 作業用一時ファイルがあったら削除しておく
                 string filename1 = "mail.tmp.asc";
-                if (File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
+                if (File.Exists(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1))
                 {
-                    File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1);
+                    File.Delete(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1);
                 }
 
                 string arg;
@@ -445,8 +445,8 @@ namespace jp
                 // as the body part built below.
                 if (SettingInfo.PGPVersion.IndexOf("GPG") >= 0)
                 {
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -sbat -o \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY +
-                        filename1 + "\" -u " + QuoteArgument(SettingInfo.MailAddress) + " \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + "mail.tmp\"";
+                    arg = "\"" + SettingInfo.PgpKeyName + "\" -sbat -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR +
+                        filename1 + "\" -u " + QuoteArgument(SettingInfo.MailAddress) + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
                 }
                 else
                 {
@@ -461,8 +461,8 @@ namespace jp
 
                     string mailAddress = getMailAddress();
 
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -o \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1
-                            + "\" -sbat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY
+                    arg = "\"" + SettingInfo.PgpKeyName + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
+                            + "\" -sbat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
                             + "mail.tmp\" " + QuoteArgument(SettingInfo.MailAddress) + " -z " + QuoteArgument(pass);
                 }
                 System.Diagnostics.Process proc = new System.Diagnostics.Process();
@@ -478,14 +478,14 @@ namespace jp
                 string gpgError = feedback.ReadToEnd();
                 proc.WaitForExit();
                 proc.Dispose();
-                if (!File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1))
+                if (!File.Exists(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1))
                 {
                     MessageBox.Show(ERR_PGP_MES + gpgError, "失敗",
                                     MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return;
                 }
 
-                byte[] signature = File.ReadAllBytes(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename1);
+                byte[] signature = File.ReadAllBytes(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1);
 
                 // バウンダリー文字列を作る
                 DateTime now = DateTime.Now;
@@ -1076,12 +1076,12 @@ namespace jp
                 // GnuPG writes the key to stdout, and cmd redirects it into mykagi.asc. Classic
                 // PGP -kxas takes the output file as its own argument.
                 proc.StartInfo.Arguments = "/C \"\"" + SettingInfo.PgpKeyName + "\" --export --armor " + QuoteArgument(SettingInfo.MailAddress)
-                   + " > \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename + "\"\"";
+                   + " > \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename + "\"\"";
             }
             else
             {
                 proc.StartInfo.Arguments = "/C \"\"" + SettingInfo.PgpKeyName + "\" -kxas +batchmode " + QuoteArgument(SettingInfo.MailAddress) +
-                            " \"" + mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename + "\"\"";
+                            " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename + "\"\"";
             }
             proc.StartInfo.RedirectStandardError = true;
             proc.StartInfo.CreateNoWindow = false;
@@ -1095,11 +1095,11 @@ namespace jp
             // error is shown. The exported key is read as UTF-8 and then deleted so it does not
             // linger in tmp.
             string text = string.Empty;
-            if (File.Exists(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename))
+            if (File.Exists(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename))
             {
-                text = File.ReadAllText(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename,Encoding.UTF8);
+                text = File.ReadAllText(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename,Encoding.UTF8);
                 richTextBox1.SelectedText = text;
-                File.Delete(mainForm.PROGRAM_FOLDER + YY + TEMP_FOLDER + YY + filename);
+                File.Delete(mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename);
             }
             if (text.Length == 0)
             {
