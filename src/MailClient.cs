@@ -15,7 +15,7 @@ namespace jp
         private const string MESSAGE_FOLDER = "messages";
         private const string SENT_FOLDER = "sent";
         private const string TEMP_FOLDER = "tmp";
-        private const string MAIL_PREFFIX = "M";
+        private const string MAIL_PREFIX = "M";
         private const string MAIL_SUFFIX = ".TXT";
         private const string ICHIRAN_FILE = "maillist.txt";
         private const string SENT_FILE = "sentlist.txt";
@@ -128,7 +128,7 @@ namespace jp
         private string ReadMail(string[] items, out string header)
         {
             header = string.Empty;
-            string file = PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + SubDir(items) + MAIL_PREFFIX + items[0] + MAIL_SUFFIX;
+            string file = PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + SubDir(items) + MAIL_PREFIX + items[0] + MAIL_SUFFIX;
             if (!File.Exists(file))
             {
                 return string.Empty;

@@ -16,7 +16,7 @@ namespace jp
         private const string MESSAGE_FOLDER = "messages";
         private const string SENT_FOLDER = "sent";
         private const string TEMP_FOLDER = "tmp";
-        private const string MAIL_PREFFIX = "M";
+        private const string MAIL_PREFIX = "M";
         private const string MAIL_SUFFIX = ".TXT";
 
         private const string CONTENT_TYPE = "CONTENT-TYPE:";
@@ -62,14 +62,14 @@ namespace jp
             PROGRAM_FOLDER = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
             this.subdir = subdir;
-            if (System.IO.File.Exists(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFFIX + mailFile + MAIL_SUFFIX))
+            if (System.IO.File.Exists(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFIX + mailFile + MAIL_SUFFIX))
             {
                 mailFileName = mailFile;
 
                 bool multipart = false;
                 char cte = ' ';
 
-                byte[] buffer = System.IO.File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFFIX + mailFile + MAIL_SUFFIX);
+                byte[] buffer = System.IO.File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFIX + mailFile + MAIL_SUFFIX);
 
                 Encoding EUC = Encoding.GetEncoding("Shift_JIS");
                 // The raw bytes are turned into Shift_JIS and then decoded, so ISO-2022-JP header
@@ -293,11 +293,11 @@ namespace jp
                 {
                     if (saveFileDialog1.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
                     {
-                        if (System.IO.File.Exists(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFFIX + mailFileName + MAIL_SUFFIX))
+                        if (System.IO.File.Exists(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFIX + mailFileName + MAIL_SUFFIX))
                         {
 
                             // Copy overwrites an existing target file.
-                            System.IO.File.Copy(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFFIX + mailFileName + MAIL_SUFFIX, saveFileDialog1.FileName, true);
+                            System.IO.File.Copy(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFIX + mailFileName + MAIL_SUFFIX, saveFileDialog1.FileName, true);
                         }
                     }
                 }
@@ -306,9 +306,9 @@ namespace jp
             {
                 if (saveFileDialog1.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
                 {
-                    if (System.IO.File.Exists(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFFIX + mailFileName + MAIL_SUFFIX))
+                    if (System.IO.File.Exists(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFIX + mailFileName + MAIL_SUFFIX))
                     {
-                        byte[] buffer1 = System.IO.File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFFIX + mailFileName + MAIL_SUFFIX);
+                        byte[] buffer1 = System.IO.File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFIX + mailFileName + MAIL_SUFFIX);
 
                         Encoding Jis = Encoding.GetEncoding("ISO-2022-JP");
                         var JisString = Jis.GetString(buffer1);
@@ -344,7 +344,7 @@ namespace jp
                 bool multipart = false;
                 var multipart2 = false;
 
-                byte[] buffer = System.IO.File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFFIX + mailFileName + MAIL_SUFFIX);
+                byte[] buffer = System.IO.File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFIX + mailFileName + MAIL_SUFFIX);
 
                 Encoding EUC = Encoding.GetEncoding("Shift_JIS");
                 var EUCString = EUC.GetString(CodeConv.jis2sjis(buffer));

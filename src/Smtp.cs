@@ -20,7 +20,7 @@ namespace jp
         private const string MESSAGE_FOLDER = "messages";
         private const string SENT_FOLDER = "sent";
         private const string TEMP_FOLDER = "tmp";
-        private const string MAIL_PREFFIX = "M";
+        private const string MAIL_PREFIX = "M";
         private const string MAIL_SUFFIX = ".TXT";
         private const string SENT_FILE = "sentlist.txt";
 
@@ -570,7 +570,7 @@ namespace jp
                 SettingInfo.mailssosu++;
                 //ローカルへ保存
                 using (FileStream fs = new FileStream
-                    (PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + SENT_FOLDER + SEPARATOR + MAIL_PREFFIX + SettingInfo.mailssosu + MAIL_SUFFIX
+                    (PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + SENT_FOLDER + SEPARATOR + MAIL_PREFIX + SettingInfo.mailssosu + MAIL_SUFFIX
                     , FileMode.Create, FileAccess.Write))
                 {
                     fs.Write(SendMessage, 0, SendMessage.Length);
@@ -696,7 +696,7 @@ namespace jp
                 {
                     sending.Text = STRING_ERROR + str;
 
-                    SendQutCommand(stream, enc, ref inputString, ref bytes);
+                    SendQuitCommand(stream, enc, ref inputString, ref bytes);
                     cl.Close();
                     sending.Text += "\n接続失敗しました";
                     return;
@@ -715,7 +715,7 @@ namespace jp
                 {
                     sending.Text = STRING_ERROR + str;
 
-                    SendQutCommand(stream, enc, ref inputString, ref bytes);
+                    SendQuitCommand(stream, enc, ref inputString, ref bytes);
                     cl.Close();
                     sending.Text += "\n接続失敗しました";
                     return;
@@ -734,7 +734,7 @@ namespace jp
                 {
                     sending.Text = STRING_ERROR + str;
 
-                    SendQutCommand(stream, enc, ref inputString, ref bytes);
+                    SendQuitCommand(stream, enc, ref inputString, ref bytes);
                     cl.Close();
                     sending.Text += "\n接続失敗しました";
                     return;
@@ -751,7 +751,7 @@ namespace jp
                 {
                     sending.Text = STRING_ERROR + str;
 
-                    SendQutCommand(stream, enc, ref inputString, ref bytes);
+                    SendQuitCommand(stream, enc, ref inputString, ref bytes);
                     cl.Close();
                     sending.Text += "\n認証未対応です";
                     return;
@@ -773,7 +773,7 @@ namespace jp
                 {
                     sending.Text = STRING_ERROR + str;
 
-                    SendQutCommand(stream, enc, ref inputString, ref bytes);
+                    SendQuitCommand(stream, enc, ref inputString, ref bytes);
                     cl.Close();
                     sending.Text += "\n認証失敗しました";
                     return;
@@ -792,7 +792,7 @@ namespace jp
                 {
                     sending.Text = STRING_ERROR + str;
 
-                    SendQutCommand(stream, enc, ref inputString, ref bytes);
+                    SendQuitCommand(stream, enc, ref inputString, ref bytes);
                     cl.Close();
                     sending.Text += "\n接続失敗しました";
                     return;
@@ -822,7 +822,7 @@ namespace jp
                 {
                     sending.Text = STRING_ERROR + str;
 
-                    SendQutCommand(stream, enc, ref inputString, ref bytes);
+                    SendQuitCommand(stream, enc, ref inputString, ref bytes);
                     cl.Close();
                     sending.Text += "\n認証失敗しました";
                     return;
@@ -840,7 +840,7 @@ namespace jp
             {
                 sending.Text = STRING_ERROR + str;
 
-                SendQutCommand(stream, enc, ref inputString, ref bytes);
+                SendQuitCommand(stream, enc, ref inputString, ref bytes);
                 cl.Close();
                 sending.Text += "\n送信元設定に失敗しました";
                 return;
@@ -859,7 +859,7 @@ namespace jp
                 {
                     sending.Text = STRING_ERROR + str;
 
-                    SendQutCommand(stream, enc, ref inputString, ref bytes);
+                    SendQuitCommand(stream, enc, ref inputString, ref bytes);
                     cl.Close();
                     sending.Text += "\n送信失敗しました";
                     return;
@@ -887,7 +887,7 @@ namespace jp
                 WriteStream(stream, dotcrlf);
                 str = ReadStreams(stream);
                 
-                SendQutCommand(stream, enc, ref inputString, ref bytes);
+                SendQuitCommand(stream, enc, ref inputString, ref bytes);
                 // A refused message is not kept or listed as sent.
                 if (!str.StartsWith("250"))
                 {
@@ -900,7 +900,7 @@ namespace jp
                 SettingInfo.mailssosu++;
                 //ローカルへ保存
                 using (FileStream fs = new FileStream
-                    (PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + SENT_FOLDER + SEPARATOR + MAIL_PREFFIX + SettingInfo.mailssosu + MAIL_SUFFIX
+                    (PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + SENT_FOLDER + SEPARATOR + MAIL_PREFIX + SettingInfo.mailssosu + MAIL_SUFFIX
                     , FileMode.Create, FileAccess.Write))
                 {
                     fs.Write(SendMessage, 0, SendMessage.Length);
@@ -954,7 +954,7 @@ namespace jp
         /// <param name="asciiencode">エンコード方式</param>
         /// <param name="inputStr">受け取り文字列</param>
         /// <param name="bytes">受け取ったバイト</param>
-        private void SendQutCommand(NetworkStream stream, Encoding asciiencode, 
+        private void SendQuitCommand(NetworkStream stream, Encoding asciiencode, 
             ref string inputStr, ref byte[] bytes)
         {
             if (stream.CanWrite)

@@ -24,7 +24,7 @@ namespace jp
 		private const string CRLF = "\r\n";
 		private const string MESSAGE_FOLDER = "messages";
 		private const string TEMP_FOLDER = "tmp";
-		private const string MAIL_PREFFIX = "M";
+		private const string MAIL_PREFIX = "M";
 		private const string MAIL_SUFFIX = ".TXT";
 		private const string QUIT = "QUIT";
 		private const string ICHIRAN_FILE = "maillist.txt";
@@ -121,7 +121,7 @@ namespace jp
 			}
 		}
 
-		private void setStatusMainimum(object progress, int n)
+		private void setStatusMinimum(object progress, int n)
 		{
 			if (progress != null)
 			{
@@ -641,7 +641,7 @@ namespace jp
 							}
 							return;
 						}
-						setStatusMainimum(progress, 0);
+						setStatusMinimum(progress, 0);
 						setStatusMaximum(progress, lines.Length);
 
 						try
@@ -996,7 +996,7 @@ namespace jp
 							return;
 						}
 						//受信メールをフェッチする
-						setStatusMainimum(progress, 0);
+						setStatusMinimum(progress, 0);
 						setStatusMaximum(progress, lines.Length);
 						try
 						{
@@ -1425,7 +1425,7 @@ namespace jp
 							return;
 						}
 						//受信メールをフェッチする
-						setStatusMainimum(progress, 0);
+						setStatusMinimum(progress, 0);
 						setStatusMaximum(progress, lines.Length);
 						try
 						{
@@ -1767,7 +1767,7 @@ namespace jp
 							}
 							return;
 						}
-						setStatusMainimum(progress, 0);
+						setStatusMinimum(progress, 0);
 						setStatusMaximum(progress, lines.Length);
 						for (int i = 0; i < lines.Length; i++)
 						{
@@ -1902,7 +1902,7 @@ namespace jp
 				SettingInfo.mailsosu++;
 				try
 				{
-					maildata = File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + mailFileNum.ToString() + MAIL_SUFFIX);
+					maildata = File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFIX + mailFileNum.ToString() + MAIL_SUFFIX);
 				}
 				catch (Exception)
 				{
@@ -2115,7 +2115,7 @@ namespace jp
 				}
 
 				//メールを分割したファイルを今度は、該当のフォルダに保存し直す
-				File.Copy(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + mailFileNum.ToString() + MAIL_SUFFIX, PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + lastFolder + MAIL_PREFFIX + SettingInfo.mailsosu.ToString() + MAIL_SUFFIX, true);
+				File.Copy(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFIX + mailFileNum.ToString() + MAIL_SUFFIX, PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + lastFolder + MAIL_PREFIX + SettingInfo.mailsosu.ToString() + MAIL_SUFFIX, true);
 
 				//メールアドレスの一覧を作成する
 				sb.AppendLine(SettingInfo.mailsosu.ToString() + '\t' + fixString(mailSubjectstr) + '\t' + fixString(mailFromstr) + '\t' + fixString(mailDate) + '\t' + targetFolder + '\t' + fixString(mailMessageID) + '\t' + fixString(myMessageID) + '\t' + maildata.Length.ToString() + '\t' + fixString(sfield));
@@ -2742,11 +2742,11 @@ namespace jp
 					flg = false;
 					continue;
 				}
-				File.WriteAllBytes(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, memory.ToArray());
+				File.WriteAllBytes(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFIX + fileNum.ToString() + MAIL_SUFFIX, memory.ToArray());
 			}
 			else
 			{
-				File.WriteAllBytes(TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, maildata);
+				File.WriteAllBytes(TEMP_FOLDER + SEPARATOR + MAIL_PREFIX + fileNum.ToString() + MAIL_SUFFIX, maildata);
 			}
 			return;
 		}
@@ -2814,11 +2814,11 @@ namespace jp
 					}
 					continue;
 				}
-				File.WriteAllBytes(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, memory.ToArray());
+				File.WriteAllBytes(PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + MAIL_PREFIX + fileNum.ToString() + MAIL_SUFFIX, memory.ToArray());
 			}
 			else
 			{
-				File.WriteAllBytes(TEMP_FOLDER + SEPARATOR + MAIL_PREFFIX + fileNum.ToString() + MAIL_SUFFIX, maildata);
+				File.WriteAllBytes(TEMP_FOLDER + SEPARATOR + MAIL_PREFIX + fileNum.ToString() + MAIL_SUFFIX, maildata);
 			}
 		}
 

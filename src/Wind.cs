@@ -157,9 +157,9 @@ namespace jp
                 {
                     // To, Cc and Bcc are each split on commas and appended in that order, one
                     // recipient per line.
-                    mes = getAddresssList(mes, MailTo.Text.Split(','));
-                    mes = getAddresssList(mes, MailCc.Text.Split(','));
-                    mes = getAddresssList(mes, MailBcc.Text.Split(','));
+                    mes = getAddressList(mes, MailTo.Text.Split(','));
+                    mes = getAddressList(mes, MailCc.Text.Split(','));
+                    mes = getAddressList(mes, MailBcc.Text.Split(','));
                     mes += "に、\n";
                     mes = mes + toolStripComboBox2.SelectedItem.ToString() + "\n";
                     mes += "で送信します。よろしいでしょうか？";
@@ -655,7 +655,7 @@ namespace jp
         /// Builds the confirmation text, one line per recipient. "Name &lt;addr&gt;" becomes "Name
         /// &lt;addr&gt;". "addr (Name)" becomes "addr (Name)". Anything else is copied as is.
         /// </summary>
-        static string getAddresssList(string mes, string[] rcpts)
+        static string getAddressList(string mes, string[] rcpts)
         {
             foreach (string rcpt in rcpts)
             {

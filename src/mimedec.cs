@@ -72,13 +72,13 @@ namespace jp
                 {
                     var pre = regex1.Match(sip).Result("${pre}");       // $1に該当する部分
                     var origin = regex1.Match(sip).Result("${encode}"); // $2に該当する部分
-                    var tpype = regex1.Match(sip).Result("${type}");    // $3に該当する部分
+                    var type = regex1.Match(sip).Result("${type}");    // $3に該当する部分
                     var origin2 = regex1.Match(sip).Result("${japEncode}"); // $4に該当する部分
                     var suffix = regex1.Match(sip).Result("${su}");     // $5に該当する部分
 
                     string newString;
 
-                    switch (tpype.ToUpper())
+                    switch (type.ToUpper())
                     {
                         case "B":
                             try
