@@ -65,10 +65,10 @@ namespace jp
             popServerTextBox.Text = SettingInfo.PopServer;
             pop3PortTextBox.Text = SettingInfo.Pop3Port.ToString();
             pop3TypeComboBox.SelectedIndex = SettingInfo.Pop3Type;
-            if (SettingInfo.Imap4Liist != null)
+            if (SettingInfo.Imap4List != null)
             {
                 // The list a receive took from the server's LIST.
-                foreach (object folder in SettingInfo.Imap4Liist)
+                foreach (object folder in SettingInfo.Imap4List)
                 {
                     if (folder.ToString().Length > 0)
                     {
@@ -84,7 +84,7 @@ namespace jp
             smtpPortTextBox.Text = SettingInfo.SmtpPort.ToString();
             smtpTypeComboBox.SelectedIndex = SettingInfo.SmtpType;
             smtpPassTextBox.Text = SettingInfo.SMTPPass;
-            defaultCharsetComboBox.SelectedIndex = SettingInfo.DefaultCarset;
+            defaultCharsetComboBox.SelectedIndex = SettingInfo.DefaultCharset;
             confirmSendToCheckBox.Checked = SettingInfo.ConfirmSendTo;
             addXCheckBox.Checked = SettingInfo.IsAddX;
             useRfc2231CheckBox.Checked = SettingInfo.IsUseRFC2231;
@@ -127,7 +127,7 @@ namespace jp
             }
             SettingInfo.SmtpType = smtpTypeComboBox.SelectedIndex;
             SettingInfo.SMTPPass = smtpPassTextBox.Text;
-            SettingInfo.DefaultCarset = defaultCharsetComboBox.SelectedIndex;
+            SettingInfo.DefaultCharset = defaultCharsetComboBox.SelectedIndex;
             SettingInfo.ConfirmSendTo = confirmSendToCheckBox.Checked;
             SettingInfo.IsAddX = addXCheckBox.Checked;
             SettingInfo.IsUseRFC2231 = useRfc2231CheckBox.Checked;

@@ -42,8 +42,8 @@ namespace jp
         public static bool IsUseRFC2231;
         public static bool IsViewOnlyAbove;
         public static bool ConfirmSendTo;
-        public static int DefaultCarset = 0;
-        public static ArrayList Imap4Liist;
+        public static int DefaultCharset = 0;
+        public static ArrayList Imap4List;
 
         public static bool SaveSentServer;
         public static string Imap4Folder;
@@ -56,9 +56,9 @@ namespace jp
         public static string Shome;
         public static string PgpKeyName;
         public static string PGPVersion;
-        public static bool IsDecrypeSave;
+        public static bool IsDecryptSave;
         public static bool IsNoHeader;
-        public static bool IsNoRetun;
+        public static bool IsNoReturn;
         public static bool IsNamePaste;
 
         public static string[] teke = new string[5];
@@ -139,12 +139,12 @@ namespace jp
             setting.viewonlyabove = SettingInfo.IsViewOnlyAbove;
 
             setting.noheader = SettingInfo.IsNoHeader;
-            setting.noreturn = SettingInfo.IsNoRetun;
-            setting.defaultcharset = SettingInfo.DefaultCarset;
+            setting.noreturn = SettingInfo.IsNoReturn;
+            setting.defaultcharset = SettingInfo.DefaultCharset;
 
             setting.confirmsendto = SettingInfo.ConfirmSendTo;
 
-            setting.imap4list = SettingInfo.Imap4Liist;
+            setting.imap4list = SettingInfo.Imap4List;
             setting.savesentserver = SettingInfo.SaveSentServer;
             setting.imap4folder = SettingInfo.Imap4Folder;
             setting.imap4sentfolder = SettingInfo.Imap4SentFolder;
@@ -158,7 +158,7 @@ namespace jp
             setting.pgp = SettingInfo.PgpKeyName;
             setting.pgpversion = SettingInfo.PGPVersion;
 
-            setting.decrypesave = SettingInfo.IsDecrypeSave;
+            setting.decrypesave = SettingInfo.IsDecryptSave;
 
             setting.namepaste = SettingInfo.IsNamePaste;
 
@@ -215,10 +215,10 @@ namespace jp
             SettingInfo.IsUseRFC2231 = setting.userfc2231;
             SettingInfo.IsViewOnlyAbove = setting.viewonlyabove;
             SettingInfo.IsNoHeader = setting.noheader;
-            SettingInfo.IsNoRetun = setting.noreturn;
-            SettingInfo.DefaultCarset = setting.defaultcharset;
+            SettingInfo.IsNoReturn = setting.noreturn;
+            SettingInfo.DefaultCharset = setting.defaultcharset;
             SettingInfo.ConfirmSendTo = setting.confirmsendto;
-            SettingInfo.Imap4Liist = setting.imap4list;
+            SettingInfo.Imap4List = setting.imap4list;
             SettingInfo.SaveSentServer = setting.savesentserver;
             SettingInfo.Imap4Folder = setting.imap4folder;
             SettingInfo.Imap4FolderLocal = setting.imap4folder;
@@ -228,7 +228,7 @@ namespace jp
             SettingInfo.Shome = setting.shome;
             SettingInfo.PgpKeyName = setting.pgp;
             SettingInfo.PGPVersion = setting.pgpversion;
-            SettingInfo.IsDecrypeSave = setting.decrypesave;
+            SettingInfo.IsDecryptSave = setting.decrypesave;
             SettingInfo.IsNamePaste = setting.namepaste;
             SettingInfo.teke = setting.teke;
         }

@@ -859,14 +859,14 @@ namespace jp
 			{
 				string[] lists = inputStrLIST.Split('\n');
 
-				SettingInfo.Imap4Liist = new ArrayList();
+				SettingInfo.Imap4List = new ArrayList();
 				Regex r = new Regex("\\*\\sLIST\\s(\\((?:[^\\)])*\\))\\s(\"(?:[^\"]|\"\")*\"|[^\\s]*)\\s(\"(?:[^\"]|\"\")*\"|[^\\s]*)", RegexOptions.None);
 				foreach (string listItem in lists)
 				{
 					Match m = r.Match(listItem.TrimEnd('\r'));
 					if (m.Groups.Count > 2 && m.Groups[1].Value.IndexOf("noselect", StringComparison.OrdinalIgnoreCase) < 0)
 					{
-						SettingInfo.Imap4Liist.Add(m.Groups[3].Value.Trim().TrimEnd('"').TrimStart('"'));
+						SettingInfo.Imap4List.Add(m.Groups[3].Value.Trim().TrimEnd('"').TrimStart('"'));
 					}
 				}
 			}
@@ -1282,14 +1282,14 @@ namespace jp
 			{
 				string[] lists = inputStrLIST.Split('\n');
 
-				SettingInfo.Imap4Liist = new ArrayList();
+				SettingInfo.Imap4List = new ArrayList();
 				Regex r = new Regex("\\*\\sLIST\\s(\\((?:[^\\)])*\\))\\s(\"(?:[^\"]|\"\")*\"|[^\\s]*)\\s(\"(?:[^\"]|\"\")*\"|[^\\s]*)", RegexOptions.None);
 				foreach (string listItem in lists)
 				{
 					Match m = r.Match(listItem.TrimEnd('\r'));
 					if (m.Groups.Count > 2 && m.Groups[1].Value.IndexOf("noselect", StringComparison.OrdinalIgnoreCase) < 0)
 					{
-						SettingInfo.Imap4Liist.Add(m.Groups[3].Value.Trim().TrimEnd('"').TrimStart('"'));
+						SettingInfo.Imap4List.Add(m.Groups[3].Value.Trim().TrimEnd('"').TrimStart('"'));
 					}
 				}
 			}

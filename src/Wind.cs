@@ -793,7 +793,7 @@ namespace jp
 
             // The saved charset index must be within the 0 to 5 range of charsetComboBox1. Each
             // new window starts in plain send mode.
-            charsetComboBox1.SelectedIndex = SettingInfo.DefaultCarset;
+            charsetComboBox1.SelectedIndex = SettingInfo.DefaultCharset;
             toolStripComboBox2.SelectedIndex = 0;
             richTextBox1.Text = bodyShoki;
         }

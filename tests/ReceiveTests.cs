@@ -111,7 +111,7 @@ namespace jp.Tests
             string[] items = File.ReadAllLines(Path.Combine(Env.Folder, "maillist.txt"), Encoding.Unicode)[0].Split('\t');
             Assert.Equal("work", items[4]);
             Assert.Equal("7", items[6]);
-            Assert.Equal(new[] { "work", "INBOX" }, SettingInfo.Imap4Liist.Cast<string>().Where(f => f.Length > 0));
+            Assert.Equal(new[] { "work", "INBOX" }, SettingInfo.Imap4List.Cast<string>().Where(f => f.Length > 0));
 
             // an empty mailbox: the tagged reply to FETCH is the first line
             using (Peer peer = new Peer("* OK ready.\r\n", l => l.EndsWith("FETCH 1:* (UID RFC822.SIZE)")

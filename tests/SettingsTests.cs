@@ -17,7 +17,7 @@ namespace jp.Tests
             SettingInfo.mailssosu = 5000000000L;
             SettingInfo.fontstyle = System.Drawing.FontStyle.Bold;
             SettingInfo.teke = new[] { "よろしく", "", "", "", "以上" };
-            SettingInfo.Imap4Liist = new System.Collections.ArrayList { "INBOX", "work" };
+            SettingInfo.Imap4List = new System.Collections.ArrayList { "INBOX", "work" };
             SettingInfo.SaveSette();
 
             string xml = File.ReadAllText(Path.Combine(Env.Folder, "sette.xml"));
@@ -27,7 +27,7 @@ namespace jp.Tests
             SettingInfo.Pop3Port = 0;
             SettingInfo.mailssosu = 0;
             SettingInfo.teke = new string[5];
-            SettingInfo.Imap4Liist = null;
+            SettingInfo.Imap4List = null;
             Env.Main().Dispose();
 
             Assert.Equal("himitsu-pop", SettingInfo.Password);
@@ -36,7 +36,7 @@ namespace jp.Tests
             Assert.Equal(5000000000L, SettingInfo.mailssosu);
             Assert.Equal(System.Drawing.FontStyle.Bold, SettingInfo.fontstyle);
             Assert.Equal("以上", SettingInfo.teke[4]);
-            Assert.Equal("work", SettingInfo.Imap4Liist[1]);
+            Assert.Equal("work", SettingInfo.Imap4List[1]);
         }
 
         [Fact]
