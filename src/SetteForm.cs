@@ -45,7 +45,7 @@ namespace jp
         private System.Windows.Forms.CheckBox notEncPassCheckBox;
         private System.Windows.Forms.ComboBox iconTypeComboBox;
         private System.Windows.Forms.TextBox visibleSizeTextBox;
-        private System.Windows.Forms.TextBox pgpKeyNameTextBox;
+        private System.Windows.Forms.TextBox pgpPathTextBox;
         private System.Windows.Forms.TextBox pgpVersionTextBox;
         private System.Windows.Forms.FlowLayoutPanel flowLayoutPanel1;
         private System.Windows.Forms.Button okButton;
@@ -95,7 +95,7 @@ namespace jp
             notEncPassCheckBox.Checked = SettingInfo.IsNotEncPass;
             iconTypeComboBox.SelectedIndex = SettingInfo.IconType;
             visibleSizeTextBox.Text = SettingInfo.VisibleSize.ToString();
-            pgpKeyNameTextBox.Text = SettingInfo.PgpKeyName;
+            pgpPathTextBox.Text = SettingInfo.PgpPath;
             pgpVersionTextBox.Text = SettingInfo.PGPVersion;
         }
 
@@ -141,7 +141,7 @@ namespace jp
             {
                 SettingInfo.VisibleSize = n;
             }
-            SettingInfo.PgpKeyName = pgpKeyNameTextBox.Text;
+            SettingInfo.PgpPath = pgpPathTextBox.Text;
             SettingInfo.PGPVersion = pgpVersionTextBox.Text;
 
             SettingInfo.SaveSette();
@@ -193,7 +193,7 @@ namespace jp
             this.notEncPassCheckBox = new System.Windows.Forms.CheckBox();
             this.iconTypeComboBox = new System.Windows.Forms.ComboBox();
             this.visibleSizeTextBox = new System.Windows.Forms.TextBox();
-            this.pgpKeyNameTextBox = new System.Windows.Forms.TextBox();
+            this.pgpPathTextBox = new System.Windows.Forms.TextBox();
             this.pgpVersionTextBox = new System.Windows.Forms.TextBox();
             this.flowLayoutPanel1 = new System.Windows.Forms.FlowLayoutPanel();
             this.okButton = new System.Windows.Forms.Button();
@@ -434,7 +434,7 @@ namespace jp
             this.tableLayoutPanel4.Controls.Add(new System.Windows.Forms.Label() { Text = "表示倍率 (%)", AutoSize = true, Anchor = System.Windows.Forms.AnchorStyles.Left }, 0, 3);
             this.tableLayoutPanel4.Controls.Add(this.visibleSizeTextBox, 1, 3);
             this.tableLayoutPanel4.Controls.Add(new System.Windows.Forms.Label() { Text = "PGP / GnuPG のパス", AutoSize = true, Anchor = System.Windows.Forms.AnchorStyles.Left }, 0, 4);
-            this.tableLayoutPanel4.Controls.Add(this.pgpKeyNameTextBox, 1, 4);
+            this.tableLayoutPanel4.Controls.Add(this.pgpPathTextBox, 1, 4);
             this.tableLayoutPanel4.Controls.Add(new System.Windows.Forms.Label() { Text = "PGP のバージョン", AutoSize = true, Anchor = System.Windows.Forms.AnchorStyles.Left }, 0, 5);
             this.tableLayoutPanel4.Controls.Add(this.pgpVersionTextBox, 1, 5);
             // 
@@ -462,10 +462,10 @@ namespace jp
             this.visibleSizeTextBox.Dock = System.Windows.Forms.DockStyle.Fill;
             this.visibleSizeTextBox.Name = "visibleSizeTextBox";
             // 
-            // pgpKeyNameTextBox
+            // pgpPathTextBox
             // 
-            this.pgpKeyNameTextBox.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.pgpKeyNameTextBox.Name = "pgpKeyNameTextBox";
+            this.pgpPathTextBox.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.pgpPathTextBox.Name = "pgpPathTextBox";
             // 
             // pgpVersionTextBox
             // 

@@ -54,7 +54,7 @@ namespace jp
         public static int IconType;
         public static int VisibleSize = 100;
         public static string Shome;
-        public static string PgpKeyName;
+        public static string PgpPath;
         public static string PGPVersion;
         public static bool IsDecryptSave;
         public static bool IsNoHeader;
@@ -155,7 +155,7 @@ namespace jp
 
             setting.shome = SettingInfo.Shome;
 
-            setting.pgp = SettingInfo.PgpKeyName;
+            setting.pgp = SettingInfo.PgpPath;
             setting.pgpversion = SettingInfo.PGPVersion;
 
             setting.decrypesave = SettingInfo.IsDecryptSave;
@@ -226,7 +226,7 @@ namespace jp
             SettingInfo.IconType = setting.icontype;
             SettingInfo.VisibleSize = setting.visiblesize;
             SettingInfo.Shome = setting.shome;
-            SettingInfo.PgpKeyName = setting.pgp;
+            SettingInfo.PgpPath = setting.pgp;
             SettingInfo.PGPVersion = setting.pgpversion;
             SettingInfo.IsDecryptSave = setting.decrypesave;
             SettingInfo.IsNamePaste = setting.namepaste;

@@ -218,12 +218,12 @@ namespace jp
                 {
                     // GnuPG is given no -o here. With -a it writes mail.tmp.asc next to the input
                     // by default, which is the file checked for below.
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -a -r " + QuoteArgument(mailAddress)
+                    arg = "\"" + SettingInfo.PgpPath + "\" -a -r " + QuoteArgument(mailAddress)
                         + " -e \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
                 }
                 else
                 {
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" +batchmode -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
+                    arg = "\"" + SettingInfo.PgpPath + "\" +batchmode -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
                          + filename1 + "\" -eat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
                          + "mail.tmp\" " + QuoteArgument(mailAddress);
                 }
@@ -317,7 +317,7 @@ namespace jp
                 // itself. Classic PGP gets the passphrase through -z from the dialog below.
                 if (SettingInfo.PGPVersion.IndexOf("GPG") >= 0)
                 {
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -sea -r " + QuoteArgument(mailAddress)
+                    arg = "\"" + SettingInfo.PgpPath + "\" -sea -r " + QuoteArgument(mailAddress)
                         + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
                 }
                 else
@@ -332,7 +332,7 @@ namespace jp
                         }
                     string pass = ps.textBox1.Text;
                     ps.Dispose();
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
+                    arg = "\"" + SettingInfo.PgpPath + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
                         + "\" -seat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
                         + "mail.tmp\" " + QuoteArgument(mailAddress) + " -z " + QuoteArgument(pass);
                 }
@@ -380,7 +380,7 @@ namespace jp
                 {
                     // --clearsign keeps the text readable and writes mail.tmp.asc by default. The
                     // signing key is chosen by the sender's own address.
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -u " + QuoteArgument(SettingInfo.MailAddress) + " --clearsign"
+                    arg = "\"" + SettingInfo.PgpPath + "\" -u " + QuoteArgument(SettingInfo.MailAddress) + " --clearsign"
                         + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
                 }
                 else
@@ -394,7 +394,7 @@ namespace jp
                     string pass = ps.textBox1.Text;
                     ps.Dispose();
 
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
+                    arg = "\"" + SettingInfo.PgpPath + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
                             + "\" -sta +clearsig=on \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
                             + "mail.tmp\" " + QuoteArgument(SettingInfo.MailAddress) + " -z " + QuoteArgument(pass);
                 }
@@ -445,7 +445,7 @@ namespace jp
                 // as the body part built below.
                 if (SettingInfo.PGPVersion.IndexOf("GPG") >= 0)
                 {
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -sbat -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR +
+                    arg = "\"" + SettingInfo.PgpPath + "\" -sbat -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR +
                         filename1 + "\" -u " + QuoteArgument(SettingInfo.MailAddress) + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
                 }
                 else
@@ -461,7 +461,7 @@ namespace jp
 
                     string mailAddress = getMailAddress();
 
-                    arg = "\"" + SettingInfo.PgpKeyName + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
+                    arg = "\"" + SettingInfo.PgpPath + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
                             + "\" -sbat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
                             + "mail.tmp\" " + QuoteArgument(SettingInfo.MailAddress) + " -z " + QuoteArgument(pass);
                 }
@@ -1075,12 +1075,12 @@ namespace jp
             {
                 // GnuPG writes the key to stdout, and cmd redirects it into mykagi.asc. Classic
                 // PGP -kxas takes the output file as its own argument.
-                proc.StartInfo.Arguments = "/C \"\"" + SettingInfo.PgpKeyName + "\" --export --armor " + QuoteArgument(SettingInfo.MailAddress)
+                proc.StartInfo.Arguments = "/C \"\"" + SettingInfo.PgpPath + "\" --export --armor " + QuoteArgument(SettingInfo.MailAddress)
                    + " > \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename + "\"\"";
             }
             else
             {
-                proc.StartInfo.Arguments = "/C \"\"" + SettingInfo.PgpKeyName + "\" -kxas +batchmode " + QuoteArgument(SettingInfo.MailAddress) +
+                proc.StartInfo.Arguments = "/C \"\"" + SettingInfo.PgpPath + "\" -kxas +batchmode " + QuoteArgument(SettingInfo.MailAddress) +
                             " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename + "\"\"";
             }
             proc.StartInfo.RedirectStandardError = true;

@@ -205,7 +205,7 @@ namespace jp.Tests
             string stubs = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "..", "stubs"));
             Environment.SetEnvironmentVariable("PATH", stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
             Peer.Run("gpg", "--batch --passphrase \"\" --quick-gen-key \"Taro <taro@example.jp>\" future-default default never", home);
-            SettingInfo.PgpKeyName = "gpg";
+            SettingInfo.PgpPath = "gpg";
             SettingInfo.PGPVersion = "GPG";
 
             MailClient main = Env.Main();
