@@ -53,28 +53,28 @@ namespace jp
         {
             // ISO-8859-1 maps bytes to chars one to one, so the string holds the raw bytes of the
             // header.
-            Encoding UFT8 = Encoding.GetEncoding("ISO-8859-1");
-            string sip = UFT8.GetString(txt_enc);
+            Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
+            string text = latin1.GetString(txt_enc);
 
             // ".*" is greedy, so each match picks the last encoded word on the line. The loop
             // replaces words from right to left until none are left. The class [B|Q|b|q] also
             // accepts "|".
             Regex regex1 = new Regex(@"^(?<pre>.*)[=\?]{2}(?<encode>.*)\?(?<type>[B|Q|b|q])\?(?<japEncode>.*)\?=(?<su>.*)$");
 
-            if (regex1.IsMatch(sip))
+            if (regex1.IsMatch(text))
             {
                 byte[] txt_decoded;
 
                 // The loop ends only when the replacement text no longer matches. A word that
                 // cannot be decoded is replaced by its own payload, which contains no "=?", so the
                 // loop still ends.
-                while (regex1.IsMatch(sip))
+                while (regex1.IsMatch(text))
                 {
-                    var pre = regex1.Match(sip).Result("${pre}");       // $1に該当する部分
-                    var origin = regex1.Match(sip).Result("${encode}"); // $2に該当する部分
-                    var type = regex1.Match(sip).Result("${type}");    // $3に該当する部分
-                    var origin2 = regex1.Match(sip).Result("${japEncode}"); // $4に該当する部分
-                    var suffix = regex1.Match(sip).Result("${su}");     // $5に該当する部分
+                    var pre = regex1.Match(text).Result("${pre}");       // $1に該当する部分
+                    var charset = regex1.Match(text).Result("${encode}"); // $2に該当する部分
+                    var type = regex1.Match(text).Result("${type}");    // $3に該当する部分
+                    var encodedText = regex1.Match(text).Result("${japEncode}"); // $4に該当する部分
+                    var suffix = regex1.Match(text).Result("${su}");     // $5に該当する部分
 
                     string newString;
 
@@ -83,21 +83,21 @@ namespace jp
                         case "B":
                             try
                             {
-                                var bytes = Convert.FromBase64String(origin2);
+                                var bytes = Convert.FromBase64String(encodedText);
 
                                 // "X-ISO-2022-JP" does not start with "ISO-2022-JP", so it needs
                                 // its own test, which gives it the same JIS-to-Shift_JIS path.
-                                if (origin.ToUpper().IndexOf("ISO-2022-JP") == 0)
+                                if (charset.ToUpper().IndexOf("ISO-2022-JP") == 0)
                                 {
                                     txt_decoded = CodeConv.jis2sjis(bytes);
                                     newString = Charmap.Sjis2004Byte2String(txt_decoded);
                                 }
-                                else if (origin.ToUpper().IndexOf("X-ISO-2022-JP") == 0)
+                                else if (charset.ToUpper().IndexOf("X-ISO-2022-JP") == 0)
                                 {
                                     txt_decoded = CodeConv.jis2sjis(bytes);
                                     newString = Charmap.Sjis2004Byte2String(txt_decoded);
                                 }
-                                else if (origin.ToUpper().IndexOf("SHIFT_JIS") == 0)
+                                else if (charset.ToUpper().IndexOf("SHIFT_JIS") == 0)
                                 {
                                     newString = Charmap.Sjis2004Byte2String(bytes);
                                 }
@@ -105,12 +105,12 @@ namespace jp
                                 {
                                     // An unknown charset name throws, and the catch keeps the
                                     // encoded payload as plain text.
-                                    newString = Encoding.GetEncoding(origin).GetString(bytes);
+                                    newString = Encoding.GetEncoding(charset).GetString(bytes);
                                 }
                             }
                             catch
                             {
-                                newString = origin2;
+                                newString = encodedText;
                             }
 
                             break;
@@ -118,41 +118,41 @@ namespace jp
                         case "Q":
                             try
                             {
-                                var bytes = DecodeQuotedPrintable(origin2);
+                                var bytes = DecodeQuotedPrintable(encodedText);
 
-                                if (origin.ToUpper().IndexOf("ISO-2022-JP") == 0)
+                                if (charset.ToUpper().IndexOf("ISO-2022-JP") == 0)
                                 {
                                    txt_decoded = CodeConv.jis2sjis(bytes);
                                     newString = Charmap.Sjis2004Byte2String(txt_decoded);
                                 }
-                                else if (origin.ToUpper().IndexOf("X-ISO-2022-JP") == 0)
+                                else if (charset.ToUpper().IndexOf("X-ISO-2022-JP") == 0)
                                 {
                                     txt_decoded = CodeConv.jis2sjis(bytes);
                                     newString = Charmap.Sjis2004Byte2String(txt_decoded);
                                 }
-                                else if (origin.ToUpper().IndexOf("SHIFT_JIS") == 0)
+                                else if (charset.ToUpper().IndexOf("SHIFT_JIS") == 0)
                                 {
                                     newString = Charmap.Sjis2004Byte2String(bytes);
                                 }
                                 else
                                 {
-                                    newString = Encoding.GetEncoding(origin).GetString(bytes);
+                                    newString = Encoding.GetEncoding(charset).GetString(bytes);
                                 }
                             }
                             catch
                             {
-                                newString = origin2;
+                                newString = encodedText;
                             }
 
                             break;
                         default:
-                            newString = origin2;
+                            newString = encodedText;
                             break;
                     }
-                    sip = pre + newString + suffix;
+                    text = pre + newString + suffix;
                 }
 
-                return sip;
+                return text;
             }
             else
             {
@@ -165,22 +165,22 @@ namespace jp
         // charset'language'%XX形式（RFC 2231）のエンコードを復元する
         public static string DecodeRfc2231Text(byte[] txt_enc)
         {
-            Encoding UFT8 = Encoding.GetEncoding("ISO-8859-1");
-            string sip = UFT8.GetString(txt_enc);
+            Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
+            string text = latin1.GetString(txt_enc);
 
             // Splits "charset'lang'value". The language part may be empty or a tag of any length,
             // such as "ja" or "ja-JP".
             Regex regex1 = new Regex(@"^(?<encode>.*)'[^']*'(?<japEncode>.*)$");
 
-            if (regex1.IsMatch(sip))
+            if (regex1.IsMatch(text))
             {
                 byte[] txt_decoded;
 
-                    var origin = regex1.Match(sip).Result("${encode}"); // $1に該当する部分
-                    var origin2 = regex1.Match(sip).Result("${japEncode}"); // $2に該当する部分
+                    var charset = regex1.Match(text).Result("${encode}"); // $1に該当する部分
+                    var encodedText = regex1.Match(text).Result("${japEncode}"); // $2に該当する部分
 
                     // An empty value gives an empty file name and not the raw parameter.
-                    if(origin2.Length<1)
+                    if(encodedText.Length<1)
                     {
                         return string.Empty;
                     }
@@ -191,18 +191,18 @@ namespace jp
                         System.IO.MemoryStream stream = new System.IO.MemoryStream();
 
                         // 配列の数だけ繰り返し処理する
-                        for (int i = 0; i < origin2.Length; i++)
+                        for (int i = 0; i < encodedText.Length; i++)
                         {
-                            if (origin2[i] == '%')
+                            if (encodedText[i] == '%')
                             {
                                 // "%" is decoded only when two characters follow it and they parse
                                 // as hex. Otherwise the "%" itself is dropped and the characters
                                 // that follow are copied as ordinary text.
-                                if (i + 2 < origin2.Length)
+                                if (i + 2 < encodedText.Length)
                                 {
                                     int value = 0;
 
-                                    var hexString = origin2.Substring(i + 1, 2);
+                                    var hexString = encodedText.Substring(i + 1, 2);
 
                                     if (int.TryParse(hexString,
                                         System.Globalization.NumberStyles.AllowHexSpecifier,
@@ -218,38 +218,38 @@ namespace jp
                             {
                                 // Keeps the low byte of the char; with the ISO-8859-1 input this
                                 // is the original byte.
-                                stream.WriteByte(BitConverter.GetBytes(origin2[i])[0]);
+                                stream.WriteByte(BitConverter.GetBytes(encodedText[i])[0]);
                             }
                         }
 
                         byte[] bytes = stream.ToArray();
 
-                        if (origin.ToUpper().IndexOf("ISO-2022-JP") == 0)
+                        if (charset.ToUpper().IndexOf("ISO-2022-JP") == 0)
                         {
                             txt_decoded = CodeConv.jis2sjis(bytes);
                             newString = Charmap.Sjis2004Byte2String(txt_decoded);
                         }
-                        else if (origin.ToUpper().IndexOf("X-ISO-2022-JP") == 0)
+                        else if (charset.ToUpper().IndexOf("X-ISO-2022-JP") == 0)
                         {
                             txt_decoded = CodeConv.jis2sjis(bytes);
                             newString = Charmap.Sjis2004Byte2String(txt_decoded);
                         }
-                        else if (origin.ToUpper().IndexOf("SHIFT_JIS") == 0)
+                        else if (charset.ToUpper().IndexOf("SHIFT_JIS") == 0)
                         {
                             newString = Charmap.Sjis2004Byte2String(bytes);
                         }
                         else
                         {
-                            newString = Encoding.GetEncoding(origin).GetString(bytes);
+                            newString = Encoding.GetEncoding(charset).GetString(bytes);
                         }
                     }
                     catch
                     {
-                        newString = origin2;
+                        newString = encodedText;
                     }
 
-                sip = newString;
-                return sip;
+                text = newString;
+                return text;
             }
             else
             {
