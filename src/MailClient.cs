@@ -140,7 +140,7 @@ namespace jp
             end = end < 0 ? raw.Length : end;
             foreach (string line in raw.Substring(0, end).Split(new string[] { "\r\n" }, StringSplitOptions.None))
             {
-                header += mimedec.DecodeBase64Text(latin.GetBytes(line)) + "\r\n";
+                header += mimedec.DecodeHeaderText(latin.GetBytes(line)) + "\r\n";
             }
             byte[] body = latin.GetBytes(raw.Substring(Math.Min(end + 4, raw.Length)));
             string content = items.Length > 8 ? items[8].ToUpper() : string.Empty;

@@ -485,7 +485,7 @@ namespace jp
                                         // unchanged.
                                         Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
 
-                                        filename = jp.mimedec.DecodeBase64Text(ascsfld.GetBytes(filename));
+                                        filename = jp.mimedec.DecodeHeaderText(ascsfld.GetBytes(filename));
                                     }
 
                                     // ファイル名チェック
@@ -540,7 +540,7 @@ namespace jp
                                             }
                                             Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
 
-                                            filename = jp.mimedec.DecodeBase64Text(ascsfld.GetBytes(filename));
+                                            filename = jp.mimedec.DecodeHeaderText(ascsfld.GetBytes(filename));
                                         }
 
                                         // ファイル名チェック
@@ -608,7 +608,7 @@ namespace jp
 
                                         Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
 
-                                        filename = jp.mimedec.DecodeBase64Text(ascsfld.GetBytes(filename));
+                                        filename = jp.mimedec.DecodeHeaderText(ascsfld.GetBytes(filename));
                                     }
                                 }
 
@@ -633,7 +633,7 @@ namespace jp
                                             }
                                             Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
 
-                                            filename = jp.mimedec.DecodeBase64Text(ascsfld.GetBytes(filename.Replace("\"", string.Empty)));
+                                            filename = jp.mimedec.DecodeHeaderText(ascsfld.GetBytes(filename.Replace("\"", string.Empty)));
                                         }
                                     }
                                     else

@@ -1966,7 +1966,7 @@ namespace jp
 								byte[] mailString2 = new byte[(end - next - 1)];
 
 								System.Buffer.BlockCopy(mailString, 1, mailString2, 0, ((end - next) - 1));
-								mailSubjectstr += mimedec.DecodeBase64Text(mailString2).Replace('\t', ' ').TrimStart(' ');
+								mailSubjectstr += mimedec.DecodeHeaderText(mailString2).Replace('\t', ' ').TrimStart(' ');
 
 							}
 							else
@@ -1982,7 +1982,7 @@ namespace jp
 								// スペースとタブを除いた部分を抜き出す
 								byte[] mailString2 = new byte[(end - next - 1)];
 								System.Buffer.BlockCopy(mailString, 1, mailString2, 0, ((end - next) - 1));
-								mailFromstr += mimedec.DecodeBase64Text(mailString2).Replace('\t', ' ').TrimStart(' ');
+								mailFromstr += mimedec.DecodeHeaderText(mailString2).Replace('\t', ' ').TrimStart(' ');
 
 							}
 							else
@@ -2016,7 +2016,7 @@ namespace jp
 							byte[] mailString2 = new byte[(end - next) - 5];
 
 							System.Buffer.BlockCopy(mailString, 5, mailString2, 0, ((end - next) - 5));
-							mailFromstr = mimedec.DecodeBase64Text(mailString2).Replace("\t\t", "\t").Replace("\t\t", "\t").Replace('\t', ' ').Trim('\r').Replace('\n', ' ').TrimStart(' ');
+							mailFromstr = mimedec.DecodeHeaderText(mailString2).Replace("\t\t", "\t").Replace("\t\t", "\t").Replace('\t', ' ').Trim('\r').Replace('\n', ' ').TrimStart(' ');
 							fMail = true;
 						}
 						else if ((4 < (end - next)) && (enc.GetString(mailString, 0, 5).ToUpper() == "FROM:"))
@@ -2030,7 +2030,7 @@ namespace jp
 							// 「Subject :」以降をコピーする
 							byte[] mailString2 = new byte[(end - next) - 8];
 							System.Buffer.BlockCopy(mailString, 8, mailString2, 0, ((end - next) - 8));
-							mailSubjectstr = mimedec.DecodeBase64Text(mailString2).Replace("\t\t", "\t").Replace("\t\t", "\t").Replace('\t', ' ').Trim('\r').Replace('\n', ' ').TrimStart(' ');
+							mailSubjectstr = mimedec.DecodeHeaderText(mailString2).Replace("\t\t", "\t").Replace("\t\t", "\t").Replace('\t', ' ').Trim('\r').Replace('\n', ' ').TrimStart(' ');
 							tMail = true;
 						}
 						else if ((7 < (end - next)) && (enc.GetString(mailString, 0, 8).ToUpper() == "SUBJECT:"))

@@ -26,7 +26,7 @@ namespace jp
                 {
                     case "=":
                         // "=" has to be followed by two hex digits. If it is not, Substring or
-                        // ToByte throws, and DecodeBase64Text catches that and keeps the raw text.
+                        // ToByte throws, and DecodeHeaderText catches that and keeps the raw text.
                         txt_decoded[pnt] = Convert.ToByte(
                           txt_encoded.Substring(idx + 1, 2), 16);
                         idx += 2;
@@ -49,7 +49,7 @@ namespace jp
 
         // =?ISO-8859-1?Q?AA?=から始まるC文字列型のエンコードを復元する
         // 「Q」はQuoted-Printable、「B」はBase64を表す
-        public static string DecodeBase64Text(byte[] txt_enc)
+        public static string DecodeHeaderText(byte[] txt_enc)
         {
             // ISO-8859-1 maps bytes to chars one to one, so the string holds the raw bytes of the
             // header.

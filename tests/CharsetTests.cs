@@ -30,7 +30,7 @@ namespace jp.Tests
                 Assert.Equal(text, Charmap.Sjis2004Byte2String(bytes));
             }
             string word = "=?" + charset + "?B?" + Convert.ToBase64String(Unicode2Jis.u2Jis(text.TrimEnd(), mojicode)) + "?=";
-            Assert.Equal(text.TrimEnd(), mimedec.DecodeBase64Text(Encoding.ASCII.GetBytes(word)));
+            Assert.Equal(text.TrimEnd(), mimedec.DecodeHeaderText(Encoding.ASCII.GetBytes(word)));
         }
 
         [Fact]

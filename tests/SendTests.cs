@@ -68,7 +68,7 @@ namespace jp.Tests
             public string Header(string name)
             {
                 string line = Data.ToString().Split(new[] { "\r\n" }, StringSplitOptions.None).First(l => l.StartsWith(name + ": "));
-                return mimedec.DecodeBase64Text(Env.Latin.GetBytes(line.Substring(name.Length + 2)));
+                return mimedec.DecodeHeaderText(Env.Latin.GetBytes(line.Substring(name.Length + 2)));
             }
         }
 
