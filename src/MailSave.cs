@@ -71,12 +71,12 @@ namespace jp
 
                 byte[] buffer = System.IO.File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFIX + mailFile + MAIL_SUFFIX);
 
-                Encoding EUC = Encoding.GetEncoding("Shift_JIS");
+                Encoding sjis = Encoding.GetEncoding("Shift_JIS");
                 // The raw bytes are turned into Shift_JIS and then decoded, so ISO-2022-JP header
                 // text reads as ordinary characters before any line is matched.
-                var EUCString = EUC.GetString(CodeConv.jis2sjis(buffer));
+                var sjisString = sjis.GetString(CodeConv.jis2sjis(buffer));
 
-                System.IO.StringReader reader = new System.IO.StringReader(EUCString);
+                System.IO.StringReader reader = new System.IO.StringReader(sjisString);
 
                 // First pass over the top-level header only; the blank line that ends the header
                 // stops the loop.
@@ -346,10 +346,10 @@ namespace jp
 
                 byte[] buffer = System.IO.File.ReadAllBytes(PROGRAM_FOLDER + SEPARATOR + MESSAGE_FOLDER + SEPARATOR + subdir + MAIL_PREFIX + mailFileName + MAIL_SUFFIX);
 
-                Encoding EUC = Encoding.GetEncoding("Shift_JIS");
-                var EUCString = EUC.GetString(CodeConv.jis2sjis(buffer));
+                Encoding sjis = Encoding.GetEncoding("Shift_JIS");
+                var sjisString = sjis.GetString(CodeConv.jis2sjis(buffer));
 
-                System.IO.StringReader reader = new System.IO.StringReader(EUCString);
+                System.IO.StringReader reader = new System.IO.StringReader(sjisString);
 
                 char cte = ' ';
                 int tenpu = 0;
@@ -483,9 +483,9 @@ namespace jp
                                         // ISO-8859-1 maps each char 0–255 to one byte and back, so
                                         // the raw header text passes through to the MIME decoder
                                         // unchanged.
-                                        Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
+                                        Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
 
-                                        filename = jp.mimedec.DecodeHeaderText(ascsfld.GetBytes(filename));
+                                        filename = jp.mimedec.DecodeHeaderText(latin1.GetBytes(filename));
                                     }
 
                                     // ファイル名チェック
@@ -496,9 +496,9 @@ namespace jp
                                         // The 10 skips "FILENAME*=", leaving "charset'lang'%XX…"
                                         // for RFC 2231 decoding.
                                         filename = textString.Substring(fResult + 10, textString.Length - fResult - 10);
-                                        Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
+                                        Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
 
-                                        filename = jp.mimedec.DecodeRfc2231Text(ascsfld.GetBytes(filename));
+                                        filename = jp.mimedec.DecodeRfc2231Text(latin1.GetBytes(filename));
                                     }
                                     else
                                     {
@@ -538,9 +538,9 @@ namespace jp
                                                 filename = filename.TrimStart('\"');
                                                 filename = filename.TrimEnd('\"');
                                             }
-                                            Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
+                                            Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
 
-                                            filename = jp.mimedec.DecodeHeaderText(ascsfld.GetBytes(filename));
+                                            filename = jp.mimedec.DecodeHeaderText(latin1.GetBytes(filename));
                                         }
 
                                         // ファイル名チェック
@@ -549,9 +549,9 @@ namespace jp
                                         if (fResult > 0)
                                         {
                                             filename = textString.Substring(fResult + 10, textString.Length - fResult - 10);
-                                            Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
+                                            Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
 
-                                            filename = jp.mimedec.DecodeRfc2231Text(ascsfld.GetBytes(filename));
+                                            filename = jp.mimedec.DecodeRfc2231Text(latin1.GetBytes(filename));
                                         }
                                         else
                                         {
@@ -576,9 +576,9 @@ namespace jp
                                         // line and its continuation lines, are decoded here.
                                         if (extdNameFound)
                                         {
-                                            Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
+                                            Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
 
-                                            filename = jp.mimedec.DecodeRfc2231Text(ascsfld.GetBytes(extdName));
+                                            filename = jp.mimedec.DecodeRfc2231Text(latin1.GetBytes(extdName));
 
                                             extdNameFound = false;
                                         }
@@ -606,9 +606,9 @@ namespace jp
                                             filename = filename.TrimEnd('\"');
                                         }
 
-                                        Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
+                                        Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
 
-                                        filename = jp.mimedec.DecodeHeaderText(ascsfld.GetBytes(filename));
+                                        filename = jp.mimedec.DecodeHeaderText(latin1.GetBytes(filename));
                                     }
                                 }
 
@@ -631,9 +631,9 @@ namespace jp
                                                 filename = filename.TrimStart('\"');
                                                 filename = filename.TrimEnd('\"');
                                             }
-                                            Encoding ascsfld = Encoding.GetEncoding("ISO-8859-1");
+                                            Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
 
-                                            filename = jp.mimedec.DecodeHeaderText(ascsfld.GetBytes(filename.Replace("\"", string.Empty)));
+                                            filename = jp.mimedec.DecodeHeaderText(latin1.GetBytes(filename.Replace("\"", string.Empty)));
                                         }
                                     }
                                     else
@@ -686,11 +686,11 @@ namespace jp
                         {
                             // A part with no recognised encoding is written as Shift_JIS bytes of
                             // the collected text.
-                            data = quoteddec(EUC.GetBytes(builder.ToString()));
+                            data = quoteddec(sjis.GetBytes(builder.ToString()));
                         }
                         else
                         {
-                            data = EUC.GetBytes(builder.ToString());
+                            data = sjis.GetBytes(builder.ToString());
                         }
 
                         System.IO.File.WriteAllBytes(saveFileDialog1.FileName, data);
