@@ -609,12 +609,12 @@ namespace jp
 
                 if (SettingInfo.SaveSentServer && !string.IsNullOrEmpty(SettingInfo.Imap4SentFolder))
                 {
-                    byte[] tmpDate = new byte[SendMessage.Length + body.Length];
-                    Buffer.BlockCopy(SendMessage, 0, tmpDate, 0, SendMessage.Length);
-                    Buffer.BlockCopy(body, 0, tmpDate, SendMessage.Length, body.Length);
+                    byte[] mailData = new byte[SendMessage.Length + body.Length];
+                    Buffer.BlockCopy(SendMessage, 0, mailData, 0, SendMessage.Length);
+                    Buffer.BlockCopy(body, 0, mailData, SendMessage.Length, body.Length);
 
                     SocketServer sv = new SocketServer();
-                    sv.SaveMailToIMAP4(sending, null, null, tmpDate);
+                    sv.SaveMailToIMAP4(sending, null, null, mailData);
                 }
             }
             else
@@ -931,12 +931,12 @@ namespace jp
 
                 if (SettingInfo.SaveSentServer && !string.IsNullOrEmpty(SettingInfo.Imap4SentFolder))
                 {
-                    byte[] tmpDate = new byte[SendMessage.Length + body.Length];
-                    Buffer.BlockCopy(SendMessage, 0, tmpDate, 0, SendMessage.Length);
-                    Buffer.BlockCopy(body, 0, tmpDate, SendMessage.Length, body.Length);
+                    byte[] mailData = new byte[SendMessage.Length + body.Length];
+                    Buffer.BlockCopy(SendMessage, 0, mailData, 0, SendMessage.Length);
+                    Buffer.BlockCopy(body, 0, mailData, SendMessage.Length, body.Length);
 
                     SocketServer sv = new SocketServer();
-                    sv.SaveMailToIMAP4(sending, null, null, tmpDate);
+                    sv.SaveMailToIMAP4(sending, null, null, mailData);
                 }
                 sending.Text += "\n送信しました";
             }else

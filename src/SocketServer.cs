@@ -1157,9 +1157,9 @@ namespace jp
 			return folders;
 		}
 
-		private void Imap4LogOut(object receive, ref int result, NetworkStream stream, TcpClient client, Encoding asciiencode, ref string inputStr, ref byte[] bytes, ref int IMAPComCount, string authStrU)
+		private void Imap4LogOut(object receive, ref int result, NetworkStream stream, TcpClient client, Encoding asciiencode, ref string inputStr, ref byte[] bytes, ref int IMAPComCount, string errorMessage)
 		{
-			setStatusMessage(receive, STRING_ERROR + authStrU);
+			setStatusMessage(receive, STRING_ERROR + errorMessage);
 			result = -1;
 
 			if (stream.CanWrite)
@@ -1188,9 +1188,9 @@ namespace jp
 			client.Close();
 		}
 
-		private void Imap4SSLLogOut(object receive, ref int result, SslStream stream, NetworkStream nstream, TcpClient client, Encoding asciiencode, ref string inputStr, ref byte[] bytes, ref int IMAPComCount, string authStrU)
+		private void Imap4SSLLogOut(object receive, ref int result, SslStream stream, NetworkStream nstream, TcpClient client, Encoding asciiencode, ref string inputStr, ref byte[] bytes, ref int IMAPComCount, string errorMessage)
 		{
-			setStatusMessage(receive, STRING_ERROR + authStrU);
+			setStatusMessage(receive, STRING_ERROR + errorMessage);
 			result = -1;
 
 			if (stream.CanWrite)
