@@ -60,7 +60,6 @@ namespace jp
                 fromName = SettingInfo.MyName;
 
                 int ret = 0;
-                long sosu = SettingInfo.mailssosu;
 
                 timeZone = SettingInfo.TimeZone;
                 if (timeZone == string.Empty)
@@ -339,9 +338,6 @@ namespace jp
             int getSize;
 
             getSize = ssl.Read(bytes, 0, bytes.Length);
-            string greet_str = enc.GetString(bytes, 0, getSize);
-
-            Match match = Regex.Match(greet_str, @"^.+(<.+>).*$");
 
             string str;
             if (SettingInfo.SmtpType == 4)
@@ -421,9 +417,8 @@ namespace jp
                 }
 
                 string line = str.Substring(4, str.Length - 4);
-                byte[] rawline = Convert.FromBase64String(line);
 
-                string auth_str = this.CramMD5(line.ToString(), user, pass);
+                string auth_str = this.CramMD5(line, user, pass);
                 ssl.Write(enc.GetBytes(auth_str + CRLF));
 
                 getSize = ssl.Read(bytes, 0, bytes.Length);
@@ -680,8 +675,6 @@ namespace jp
 
             inputString = ReadStreams(stream);
 
-            Match match = Regex.Match(inputString, @"^.+(<.+>).*$");
-
             string str;
             if (SettingInfo.SmtpType == 0)
             {
@@ -758,9 +751,8 @@ namespace jp
                 }
 
                 string line = str.Substring(4, str.Length - 4);
-                byte[] rawline = Convert.FromBase64String(line);
 
-                string auth_str = this.CramMD5(line.ToString(), user, pass);
+                string auth_str = this.CramMD5(line, user, pass);
                 WriteStream(stream, auth_str + CRLF);
 
                 str = ReadStreams(stream);

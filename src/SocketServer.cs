@@ -91,7 +91,6 @@ namespace jp
 			user = SettingInfo.UserName;
 			pass = SettingInfo.Password;
 			result = 0;
-			long rmailsosu = SettingInfo.mailssosu;
 		}
 
 		private void setStatusMessage(object receive, string message)
