@@ -84,7 +84,7 @@ namespace jp
                 }
                 else
                 {
-                   s.Write(BitConverter.GetBytes(strarray[(int)f[i]]), 0, 4);                   
+                   s.Write(BitConverter.GetBytes(strarray[f[i]]), 0, 4);                   
                 }
             }
         }

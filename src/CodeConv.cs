@@ -289,11 +289,10 @@ namespace jp
                   // 0x9F.
                   ken1  -= 0x20;
                   ken2  -= 0x20;
-                  // Integer division happens before Math.Floor, so the floor has no effect here.
                   if(ken1 <= 0x3e){
-                    ken3  = (byte)Math.Floor((double)((ken1 + 0x101 )/2) );
+                    ken3  = (byte)((ken1 + 0x101 )/2);
                   }else{
-                    ken3  = (byte)Math.Floor((double)((ken1 + 0x181 )/2) );
+                    ken3  = (byte)((ken1 + 0x181 )/2);
                   }
                   if( (ken1 & 0x01)==0x01 ) {
                     if(ken2<=0x3f) {

@@ -145,7 +145,7 @@ namespace jp
                     buttons = new System.Windows.Forms.Button[1];
 
                     this.buttons[0] = new System.Windows.Forms.Button();
-                    this.buttons[0].Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top)));
+                    this.buttons[0].Anchor = System.Windows.Forms.AnchorStyles.Top;
                     this.buttons[0].AutoSize = true;
                     if (cte == 'B')
                     {
@@ -260,7 +260,7 @@ namespace jp
                     for (var i=0;i<tenpunum;i++)
                     {
                         this.buttons[i] = new System.Windows.Forms.Button();
-                        this.buttons[i].Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top)));
+                        this.buttons[i].Anchor = System.Windows.Forms.AnchorStyles.Top;
                         this.buttons[i].AutoSize = true;
                         // Numbering starts at 1, so num = 0 in the click handler is reserved for
                         // "button0".

@@ -148,17 +148,17 @@ namespace jp
                     {
                         if (jismode != 1)
                         {
-                            ms.WriteByte((byte)0x1b);
-                            ms.WriteByte((byte)0x24);
+                            ms.WriteByte(0x1b);
+                            ms.WriteByte(0x24);
 
                             if (mojicode == 1)
                             {
-                                ms.WriteByte((byte)0x28);
-                                ms.WriteByte((byte)0x4f);
+                                ms.WriteByte(0x28);
+                                ms.WriteByte(0x4f);
                             }
                             else
                             {
-                                ms.WriteByte((Byte)0x42);
+                                ms.WriteByte(0x42);
                             }
                         }
                         jismode = 1;
@@ -167,8 +167,8 @@ namespace jp
                     {
                         if (jismode != 2)
                         {
-                            ms.WriteByte((byte)0x1b);
-                            ms.WriteByte((byte)0x24);
+                            ms.WriteByte(0x1b);
+                            ms.WriteByte(0x24);
                             ms.WriteByte(0x28);
                             ms.WriteByte(0x50);
                         }
@@ -201,7 +201,7 @@ namespace jp
         {
             if (jismode != 0)
             {
-                ms.WriteByte((byte)0x1b);
+                ms.WriteByte(0x1b);
                 ms.WriteByte(0x28);
                 ms.WriteByte(0x42);
 
@@ -221,9 +221,9 @@ namespace jp
         {
             if (jismode != 3)
             {
-                ms.WriteByte((Byte)0x1b);
-                ms.WriteByte((Byte)0x28);
-                ms.WriteByte((Byte)0x49);
+                ms.WriteByte(0x1b);
+                ms.WriteByte(0x28);
+                ms.WriteByte(0x49);
 
                 jismode = 3;
             }
