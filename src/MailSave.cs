@@ -355,7 +355,7 @@ namespace jp
                 int tenpu = 0;
                 string filename = string.Empty;
 
-                StringBuilder builder = new StringBuilder(); ;
+                StringBuilder builder = new StringBuilder();
 
                 var filenamend = false;
                 var content_type_multiparttenpu = false;
@@ -738,34 +738,34 @@ namespace jp
                     if ((byte1st >= 48) && (byte1st <= 57))
                     {
                         // 0～9
-                        byte1st = (byte1st -= 48);
+                        byte1st -= 48;
                     }
                     else if ((byte1st >= 65) && (byte1st <= 70))
                     {
                         // A～F
-                        byte1st = (byte1st -= 55);
+                        byte1st -= 55;
                     }
                     else if ((byte1st >= 97) && (byte1st <= 102))
                     {
                         // a～f
-                        byte1st = (byte1st -= 87);
+                        byte1st -= 87;
                     }
                     // A byte outside 0–9, A–F and a–f is left as it is, so invalid escapes give
                     // meaningless values instead of an error.
                     if ((byte2nd >= 48) && (byte2nd <= 57))
                     {
                         // 0～9
-                        byte2nd = (byte2nd -= 48);
+                        byte2nd -= 48;
                     }
                     else if ((byte2nd >= 65) && (byte2nd <= 70))
                     {
                         // A～F
-                        byte2nd = (byte2nd -= 55);
+                        byte2nd -= 55;
                     }
                     else if ((byte2nd >= 97) && (byte2nd <= 102))
                     {
                         // a～f
-                        byte2nd = (byte2nd -= 87);
+                        byte2nd -= 87;
                     }
 
                     // 1文字目を16倍して2文字目と合わせ、2文字で1バイトになるようにする。
