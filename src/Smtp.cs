@@ -548,7 +548,7 @@ namespace jp
                 ssl.Write(body);
 
                 string dotcrlf = CRLF;
-                dotcrlf += "." + "\r\n";
+                dotcrlf += "." + CRLF;
                 byte[] strbuf = ConvertStrToBytes(dotcrlf);
                 ssl.Write(strbuf);
                 getSize = ssl.Read(bytes, 0, bytes.Length);
@@ -586,7 +586,7 @@ namespace jp
                 + subject + "\t"
                 + rcptTo + "\t"
                 + now.ToString("yyyy/MM/dd HH:mm:ss") + "\t"
-                + "sent" + SEPARATOR + "\t"
+                + SENT_FOLDER + SEPARATOR + "\t"
                 + "<" + UnixTime + "@"
                 + hostName + ">\t\t"
                 + (SendMessage.Length + body.Length).ToString() + "\t"
@@ -875,7 +875,7 @@ namespace jp
                 WriteStream(stream, tt);
                 WriteStream(stream, body);
                 string dotcrlf = CRLF;
-                dotcrlf += "." + "\r\n";
+                dotcrlf += "." + CRLF;
                 WriteStream(stream, dotcrlf);
                 str = ReadStreams(stream);
                 
@@ -906,7 +906,7 @@ namespace jp
                     + this.subject + "\t"
                     + this.rcptto + "\t"
                     + now.ToString("yyyy/MM/dd HH:mm:ss") + "\t"
-                    + "sent" + SEPARATOR + "\t"
+                    + SENT_FOLDER + SEPARATOR + "\t"
                     + "<" + UnixTime + "@"
                     + hostName + ">\t\t"
                     + (SendMessage.Length + body.Length).ToString() + "\t"

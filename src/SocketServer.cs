@@ -1852,7 +1852,7 @@ namespace jp
 			{
 				if (sslStream.CanWrite)
 				{
-					sslStream.Write(asciiencode.GetBytes("QUIT" + CRLF));
+					sslStream.Write(asciiencode.GetBytes(QUIT + CRLF));
 					if (sslStream.CanRead)
 					{
 						bytes = new byte[256];

@@ -219,13 +219,13 @@ namespace jp
                     // GnuPG is given no -o here. With -a it writes mail.tmp.asc next to the input
                     // by default, which is the file checked for below.
                     arg = "\"" + SettingInfo.PgpPath + "\" -a -r " + QuoteArgument(mailAddress)
-                        + " -e \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
+                        + " -e \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + TEMP_MAIL + "\"";
                 }
                 else
                 {
                     arg = "\"" + SettingInfo.PgpPath + "\" +batchmode -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
                          + filename1 + "\" -eat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
-                         + "mail.tmp\" " + QuoteArgument(mailAddress);
+                         + TEMP_MAIL + "\" " + QuoteArgument(mailAddress);
                 }
                 System.Diagnostics.Process proc = new System.Diagnostics.Process();
                 proc.StartInfo.WorkingDirectory = mainForm.PROGRAM_FOLDER;
@@ -318,7 +318,7 @@ namespace jp
                 if (SettingInfo.PGPVersion.IndexOf("GPG") >= 0)
                 {
                     arg = "\"" + SettingInfo.PgpPath + "\" -sea -r " + QuoteArgument(mailAddress)
-                        + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
+                        + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + TEMP_MAIL + "\"";
                 }
                 else
                 {
@@ -334,7 +334,7 @@ namespace jp
                     ps.Dispose();
                     arg = "\"" + SettingInfo.PgpPath + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
                         + "\" -seat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
-                        + "mail.tmp\" " + QuoteArgument(mailAddress) + " -z " + QuoteArgument(pass);
+                        + TEMP_MAIL + "\" " + QuoteArgument(mailAddress) + " -z " + QuoteArgument(pass);
                 }
                 System.Diagnostics.Process proc = new System.Diagnostics.Process();
                 proc.StartInfo.FileName = CMD;
@@ -381,7 +381,7 @@ namespace jp
                     // --clearsign keeps the text readable and writes mail.tmp.asc by default. The
                     // signing key is chosen by the sender's own address.
                     arg = "\"" + SettingInfo.PgpPath + "\" -u " + QuoteArgument(SettingInfo.MailAddress) + " --clearsign"
-                        + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
+                        + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + TEMP_MAIL + "\"";
                 }
                 else
                 {
@@ -396,7 +396,7 @@ namespace jp
 
                     arg = "\"" + SettingInfo.PgpPath + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
                             + "\" -sta +clearsig=on \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
-                            + "mail.tmp\" " + QuoteArgument(SettingInfo.MailAddress) + " -z " + QuoteArgument(pass);
+                            + TEMP_MAIL + "\" " + QuoteArgument(SettingInfo.MailAddress) + " -z " + QuoteArgument(pass);
                 }
                 System.Diagnostics.Process proc = new System.Diagnostics.Process();
                 proc.StartInfo.WorkingDirectory = mainForm.PROGRAM_FOLDER;
@@ -446,7 +446,7 @@ namespace jp
                 if (SettingInfo.PGPVersion.IndexOf("GPG") >= 0)
                 {
                     arg = "\"" + SettingInfo.PgpPath + "\" -sbat -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR +
-                        filename1 + "\" -u " + QuoteArgument(SettingInfo.MailAddress) + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + "mail.tmp\"";
+                        filename1 + "\" -u " + QuoteArgument(SettingInfo.MailAddress) + " \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + TEMP_MAIL + "\"";
                 }
                 else
                 {
@@ -463,7 +463,7 @@ namespace jp
 
                     arg = "\"" + SettingInfo.PgpPath + "\" -o \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR + filename1
                             + "\" -sbat +EncryptToSelf=off \"" + mainForm.PROGRAM_FOLDER + SEPARATOR + TEMP_FOLDER + SEPARATOR
-                            + "mail.tmp\" " + QuoteArgument(SettingInfo.MailAddress) + " -z " + QuoteArgument(pass);
+                            + TEMP_MAIL + "\" " + QuoteArgument(SettingInfo.MailAddress) + " -z " + QuoteArgument(pass);
                 }
                 System.Diagnostics.Process proc = new System.Diagnostics.Process();
                 proc.StartInfo.FileName = CMD;
