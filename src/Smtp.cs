@@ -33,7 +33,7 @@ namespace jp
         private string fromName;
         private string timeZone;
         private string replyTo;
-        private string sMTPPass;
+        private string smtpPass;
         private string subject;
         private string rcptto;
 
@@ -68,7 +68,7 @@ namespace jp
                 }
 
                 replyTo = SettingInfo.ReplyTo;
-                sMTPPass = SettingInfo.SMTPPass;
+                smtpPass = SettingInfo.SMTPPass;
 
                 sending.Text = "受信準備中0";
 
@@ -306,9 +306,9 @@ namespace jp
 
             NetworkStream tcpStream = cl.GetStream();
 
-            if (!string.IsNullOrEmpty(sMTPPass))
+            if (!string.IsNullOrEmpty(smtpPass))
             {
-                pass = sMTPPass;
+                pass = smtpPass;
             }
 
 
@@ -659,9 +659,9 @@ namespace jp
             cl.SendTimeout = 2000;
             cl.Connect(hostName, port);
 
-            if (!string.IsNullOrEmpty(sMTPPass))
+            if (!string.IsNullOrEmpty(smtpPass))
             {
-                pass = sMTPPass;
+                pass = smtpPass;
             }
 
             Encoding enc = Encoding.GetEncoding("ASCII");
