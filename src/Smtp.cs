@@ -277,15 +277,15 @@ namespace jp
         /// <summary>
         /// コネクト
         /// </summary>
-        private void ConnectToServer(Label receive, string rcptTo, ArrayList mArray, string subject, string cc, string bcc
+        private void ConnectToServer(Label sending, string rcptTo, ArrayList mArray, string subject, string cc, string bcc
             , byte[] body, string boundary, string resid, short mojicode, int pgpType, ref int result)
         {
             if (SettingInfo.SmtpType >= 4)
             {
-                SSLConnect(receive, rcptTo, mArray, subject, cc, bcc, body, boundary, resid, mojicode, pgpType, ref result);
+                SSLConnect(sending, rcptTo, mArray, subject, cc, bcc, body, boundary, resid, mojicode, pgpType, ref result);
                 return;
             }
-            SMTPConnect(receive, rcptTo, mArray, subject, cc, bcc, body, boundary, resid, mojicode, pgpType, ref result);
+            SMTPConnect(sending, rcptTo, mArray, subject, cc, bcc, body, boundary, resid, mojicode, pgpType, ref result);
             return;
         }
 
